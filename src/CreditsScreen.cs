@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class CreditsScreen : BaseScreen, IPointerClickHandler {
+
+	public void OnPointerClick(PointerEventData eventData)
+	{
+		Pop();
+	}
+}

@@ -1,0 +1,4 @@
+using Malee;
+using Malee.Pooling;
+
+public class SpawnManager : Pooling<SpawnManager> { }
