@@ -1,0 +1,149 @@
+// Stand-in for the Unity engine (UnityEngine): Camera, Renderer, SpriteRenderer, Sprite, Texture2D (pixels kept), ParticleSystem, AnimationCurve. Nothing is drawn.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public bool orthographic = true;
+		public float orthographicSize = 5;
+		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
+		static readonly System.Collections.Generic.List<Camera> enabledCameras = new System.Collections.Generic.List<Camera>();
+		void OnEnable() => enabledCameras.Add(this);
+		void OnDisable() => enabledCameras.Remove(this);
+		// the first enabled camera tagged "MainCamera"
+		public static Camera main => enabledCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
+		public float aspect => (float)Screen.width / Screen.height;
+		// half extents of the (orthographic) view
+		Vector2 Half => new Vector2(orthographicSize * aspect, orthographicSize);
+		public Vector3 ViewportToWorldPoint(Vector3 v)
+		{
+			var h = Half;
+			return transform.position + transform.rotation * new Vector3((v.x * 2 - 1) * h.x, (v.y * 2 - 1) * h.y, v.z);
+		}
+		public Vector3 WorldToViewportPoint(Vector3 w)
+		{
+			var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+			var h = Half;
+			return new Vector3(l.x / h.x / 2 + 0.5f, l.y / h.y / 2 + 0.5f, l.z);
+		}
+		public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z));
+		public Vector3 WorldToScreenPoint(Vector3 w) { var v = WorldToViewportPoint(w); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
+	}
+
+	public class Renderer : Component
+	{
+		[SerializeField] bool m_Enabled = true;
+		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+	}
+
+	public sealed class SpriteRenderer : Renderer
+	{
+		public Sprite sprite;
+		public Color color = Color.white;
+		public override Bounds bounds
+		{
+			get
+			{
+				if (!sprite) return base.bounds;
+				var r = sprite.rect;
+				var min = -sprite.pivot / sprite.pixelsPerUnit;
+				var max = min + r.size / sprite.pixelsPerUnit;
+				var b = new Bounds(transform.TransformPoint(min), Vector3.zero);
+				b.Encapsulate(transform.TransformPoint(new Vector3(min.x, max.y)));
+				b.Encapsulate(transform.TransformPoint(new Vector3(max.x, min.y)));
+				b.Encapsulate(transform.TransformPoint(max));
+				return b;
+			}
+		}
+	}
+
+	public sealed class Sprite : Object
+	{
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Vector2 pivot { get; private set; } // in pixels from the rect's corner
+		public float pixelsPerUnit { get; private set; } = 100;
+		public Bounds bounds => new Bounds((rect.size / 2 - pivot) / pixelsPerUnit, rect.size / pixelsPerUnit);
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
+			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture ? texture.name : "" };
+	}
+
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, RGB565 = 7 }
+	public enum FilterMode { Point, Bilinear, Trilinear }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+		public FilterMode filterMode = FilterMode.Bilinear;
+	}
+
+	public sealed class Texture2D : Texture
+	{
+		Color[] pixels;
+		public TextureFormat format { get; private set; }
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
+		Color[] P => pixels ??= new Color[width * height];
+		bool Opaque => format == TextureFormat.RGB24 || format == TextureFormat.RGB565;
+		Color Store(Color c) { if (Opaque) c.a = 1; return c; }
+		public Color GetPixel(int x, int y) => P[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) P[y * width + x] = Store(c); }
+		public Color32[] GetPixels32() => P.Select(c => (Color32)c).ToArray();
+		public void SetPixels32(Color32[] colors) { for (int i = 0; i < P.Length && i < colors.Length; i++) P[i] = Store(colors[i]); }
+		public void Apply() { }
+	}
+
+	public sealed class ParticleSystem : Component
+	{
+		public float duration = 5, startLifetime = 5, startSpeed = 5, playbackSpeed = 1;
+		public bool loop = true, playOnAwake = true;
+		public Color startColor = Color.white;
+		[NonSerialized] bool playing;
+		[NonSerialized] float elapsed;
+		public bool isPlaying => playing;
+		public void Play() { playing = true; elapsed = 0; }
+		public void Stop() => playing = false;
+		public void Clear() { } // no particles are simulated, so none to clear
+		void OnEnable() { if (playOnAwake) Play(); }
+		void OnDisable() => playing = false;
+		// "plays" for its duration (and the life of the last particles) unless it loops
+		void Update()
+		{
+			if (!playing) return;
+			elapsed += Time.deltaTime * playbackSpeed;
+			if (!loop && elapsed >= duration + startLifetime) playing = false;
+		}
+	}
+
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable] public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
+		// cubic Hermite between the keys around t, clamped outside them
+		public float Evaluate(float t)
+		{
+			if (keys == null || keys.Length == 0) return 0;
+			if (t <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+			{
+				Keyframe a = keys[i - 1], b = keys[i];
+				if (t > b.time) continue;
+				float d = b.time - a.time, u = (t - a.time) / d, u2 = u * u, u3 = u2 * u;
+				return (2 * u3 - 3 * u2 + 1) * a.value + (u3 - 2 * u2 + u) * d * a.outTangent + (-2 * u3 + 3 * u2) * b.value + (u3 - u2) * d * b.inTangent;
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+}
