@@ -91,6 +91,7 @@ public class GameCamera : SingletonBehaviour<GameCamera> {
     }
 
     public void ToggleBlur(bool blur) {
+        Blur.enabled = blur;
     }
 
     void OnIntroComplete() {

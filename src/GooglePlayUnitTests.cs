@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 public class GooglePlayUnitTests : MonoBehaviour {
 	private void Start () {
-		GooglePlayUtility.Initialize(OnInitializeSuccess, OnInitializeFailure);
+		GameCenterUtility.Initialize(OnInitializeSuccess, OnInitializeFailure);
 	}
 
-	private void OnLeaderboardFetch(List<GooglePlayUtility.GooglePlayScoreData> data) {
+	private void OnLeaderboardFetch(List<GameCenterUtility.GameCenterScoreData> data) {
 		Debug.Log("Fetched leaderboards:");
 		for(int i = 0; i < data.Count; i++) {
 			Debug.Log(i + ") " + data[i].ToString());
@@ -20,7 +20,7 @@ public class GooglePlayUnitTests : MonoBehaviour {
 
 	private void OnScoreSuccess() {
 		Debug.Log("Score post success");
-		GooglePlayUtility.RetrieveGooglePlayScores("YOUR_LEADERBOARD_ID", 10, 10, TimeScope.AllTime,
+		GameCenterUtility.RetrieveGameCenterScores("YOUR_LEADERBOARD_ID", 10, 10, TimeScope.AllTime,
 			UserScope.Global, OnLeaderboardFetch, OnLeaderboardFailed);
 	}
 
@@ -30,7 +30,7 @@ public class GooglePlayUnitTests : MonoBehaviour {
 
 	private void OnInitializeSuccess() {
 		Debug.Log("Init success");
-		GooglePlayUtility.PostPlayerScore("YOUR_LEADERBOARD_ID", 1000, OnScoreSuccess, OnScoreFailure);
+		GameCenterUtility.PostPlayerScore("YOUR_LEADERBOARD_ID", 1000, OnScoreSuccess, OnScoreFailure);
 	}
 	
 	private void OnInitializeFailure() {

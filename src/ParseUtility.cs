@@ -164,7 +164,7 @@ public class ParseUtility : MonoBehaviour
 
 	public static string GetTorravioMessage(bool random)
 	{
-		if (TORRAVIO_MESSAGES == null)
+		if (TORRAVIO_MESSAGES == null || TORRAVIO_MESSAGES.Count == 0)
 		{
 			TORRAVIO_MESSAGES = new List<string>();
 			for (int i = 0; i < TORRAVIO_MESSAGING.Length; i++)

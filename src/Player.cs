@@ -424,6 +424,7 @@ public class Player : MonoBehaviour
     {
         ApplicationUtil.PlayMusic(WorldObject.Instance.Definition.failSound, 1f, WorldObject.Instance.Definition.musicLoop);        
         Deaths++;
+        GameSession.lives.Value--;
         Powerups.RemoveAll();
         float delay = GameSession.lives > 0 ? 1f : 1.8f;
         GameUI.GetScreen<MessageCallout>().Queue("SHAVED!", false, 1.0f, 0.2f, true);

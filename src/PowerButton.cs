@@ -84,7 +84,7 @@ public class PowerButton : GenericButton
             TorravioData.User.goldenMos.UseSaved(powerItem.cost, true);
             
             WorldObject wrapper = WorldObject.Instance;
-            int difficulty = wrapper.Definition.GetDifficulty();
+            Difficulty difficulty = wrapper.Definition.GetDifficulty();
             int checkpoint = wrapper.WorldData.HasCheckpoint || GameSession.HasCheckpoint ?
                 wrapper.GetLevel(wrapper.GetPlayer()).Checkpoint.Index : -1;
             ParseUtility.Analytics.HandlePowerupPurchased(powerItem.powerType, checkpoint, wrapper.Definition.displayName, difficulty);

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using DG.Tweening.Core.Easing;
 
+using Malee.Hive.Components;
 using UnityEngine;
 
 /// <summary>

@@ -36,14 +36,14 @@ public class SocialScoreUtility : MonoBehaviour {
 	
 	public static bool IsInitialized {
 		get {
-			return GooglePlayUtility.IsInitialized;
+			return GameCenterUtility.IsInitialized;
 		}
 	}
 
 	public static string CurrentUserID {
 		get {
 			if ( IsInitialized ) {
-				return GooglePlayUtility.CurrentUserID;
+				return GameCenterUtility.CurrentUserID;
 			} else {
 				return "None";
 			}			
@@ -71,7 +71,7 @@ public class SocialScoreUtility : MonoBehaviour {
 		
 		Authenticating = true;
 		
-		GooglePlayUtility.Initialize ( HandleAuthenticationSuccessful, HandleAuthenticationFailed );
+		GameCenterUtility.Initialize ( HandleAuthenticationSuccessful, HandleAuthenticationFailed );
 		
 		ApplicationUtil.Log ( "Waiting on initialization" );
 		while ( Authenticating ) {
@@ -146,7 +146,7 @@ public class SocialScoreUtility : MonoBehaviour {
 		Instance._gpScoreSuccess = onSuccess;
 		Instance._gpScoreFailure = onFailure;
 		
-		GooglePlayUtility.RetrieveGooglePlayScores ( leaderboardID, maxScores, fromScore, timeRange, userScope, OnGPLeaderboardSuccess, OnGPLeaderboardFailure );
+		GameCenterUtility.RetrieveGameCenterScores ( leaderboardID, maxScores, fromScore, timeRange, userScope, OnGPLeaderboardSuccess, OnGPLeaderboardFailure );
 	}
 	
 	public void WaitOnLeaderboardScores( ILeaderboard leaderboard, SocialScoreDataDelegate onSuccess, SocialScoreDelegate onFailure ) {
@@ -229,7 +229,7 @@ public class SocialScoreUtility : MonoBehaviour {
 		
 		ApplicationUtil.Log ( "Attempting to post played score: " + leaderboardID + " " + score );
 		
-		GooglePlayUtility.PostPlayerScore ( leaderboardID, score, onSuccess, onFailure );
+		GameCenterUtility.PostPlayerScore ( leaderboardID, score, onSuccess.Invoke, onFailure.Invoke );
 	}
 	
 	public static void Logout() {
@@ -237,7 +237,7 @@ public class SocialScoreUtility : MonoBehaviour {
 	}
 	
 	
-	private static void OnGPLeaderboardSuccess ( List < GooglePlayUtility.GooglePlayScoreData > data ) {
+	private static void OnGPLeaderboardSuccess ( List < GameCenterUtility.GameCenterScoreData > data ) {
 		List< SocialScoreScoreData > pendingLeaderboardItems = new List<SocialScoreScoreData> ();
 		
 		for ( int i = 0; i < data.Count; i++ ) {

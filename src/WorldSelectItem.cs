@@ -127,7 +127,7 @@ public class WorldSelectItem : UIObject
 			unlockedTagline.text = definition.tagLine;
 
 			progressBar.gameObject.SetActive(true);
-			progressBar.Animate(1, progress);
+			progressBar.Animate(1, progress, null, null, 0, 0);
 			progressBar.ShowIcon(ProgressBar.IconType.Trophy);
 		}
 	}

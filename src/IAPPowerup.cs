@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class IAPPowerup : IAPItem
+{
+    public PowerupType powerType;
+}
