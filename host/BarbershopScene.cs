@@ -1,0 +1,1 @@
+namespace RunMoRun { public static class BarbershopScene { public static void Build() { } } }

@@ -1,0 +1,132 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Malee.Hive.UI;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace RunMoRun
+{
+    /// <summary>
+    /// A player's commands: tap, click NAME, mouse BUTTON X Y, wait SECONDS, show, quit.
+    /// </summary>
+    public static class Commands
+    {
+        /// <summary>
+        /// Runs one command line; false when the player quits.
+        /// </summary>
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) { return true; }
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+
+            switch (words[0])
+            {
+                case "tap":
+                    Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                    Host.Step();
+                    break;
+                case "click":
+                    Click(rest, output);
+                    break;
+                case "mouse":
+                    string[] m = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (m.Length != 3) { output.WriteLine("usage: mouse BUTTON X Y"); break; }
+                    Host.Mouse(int.Parse(m[0]), new Vector2(Number(m[1]), Number(m[2])));
+                    Host.Step();
+                    break;
+                case "wait":
+                    Host.Run(rest.Length > 0 ? Number(rest) : 1f);
+                    break;
+                case "show":
+                    output.Write(Show());
+                    break;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + words[0] + " (tap, click NAME, mouse BUTTON X Y, wait SECONDS, show, quit)");
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Presses the active, interactable object of that name as Unity's EventSystem would.
+        /// </summary>
+        public static bool Click(string name, TextWriter output)
+        {
+            GameObject target = Object.FindObjectsOfType<Transform>()
+                .Select(t => t.gameObject)
+                .Where(g => g.name == name && g.activeInHierarchy)
+                .OrderBy(g => g.GetComponent<Selectable>() ? 0 : 1)
+                .FirstOrDefault();
+
+            if (!target)
+            {
+                output.WriteLine("no active object named \"" + name + "\"");
+                return false;
+            }
+
+            Selectable selectable = target.GetComponent<Selectable>();
+            if (selectable && !selectable.interactable)
+            {
+                output.WriteLine("\"" + name + "\" is not interactable");
+                return false;
+            }
+
+            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+            foreach (var handler in target.GetComponents<IPointerDownHandler>()) { handler.OnPointerDown(data); }
+            foreach (var handler in target.GetComponents<IPointerUpHandler>()) { handler.OnPointerUp(data); }
+            foreach (var handler in target.GetComponents<IPointerClickHandler>()) { handler.OnPointerClick(data); }
+            Host.Step();
+            return true;
+        }
+
+        /// <summary>
+        /// What a player would see: the active screens and their texts, the coins, the runner.
+        /// </summary>
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            text.AppendLine("scene: " + Host.CurrentScene);
+
+            foreach (UIScreen screen in Object.FindObjectsOfType<UIScreen>())
+            {
+                if (screen.GetComponentInParent<ScreenCollection>() == null && screen.transform.parent != null && screen.transform.parent.GetComponentInParent<UIScreen>() != null) { continue; }
+                var texts = screen.GetComponentsInChildren<Text>()
+                    .Where(t => !string.IsNullOrEmpty(t.text) && Owner(t) == screen)
+                    .Select(t => t.name + "=\"" + t.text.Replace("\n", " ") + "\"");
+                text.AppendLine("screen " + screen.name + ": " + string.Join(", ", texts));
+            }
+
+            var loose = Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Owner(t) == null).Select(t => t.name + "=\"" + t.text.Replace("\n", " ") + "\"");
+            if (loose.Any()) { text.AppendLine("texts: " + string.Join(", ", loose)); }
+
+            GoldenMos coins = TorravioData.User.goldenMos;
+            text.AppendLine("coins: banked " + coins.Saved + ", session " + coins.session + ", shown " + coins.TotalSession);
+
+            Player player = Object.FindObjectOfType<Player>();
+            if (player)
+            {
+                Vector3 p = player.transform.position;
+                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: ({0:0.0}, {1:0.0}) {2}, lives {3}", p.x, p.y, player.CurrentState, (int)GameSession.lives));
+            }
+            return text.ToString();
+        }
+
+        private static UIScreen Owner(Component component)
+        {
+            return component.GetComponentInParent<UIScreen>();
+        }
+
+        private static float Number(string value)
+        {
+            return float.Parse(value, CultureInfo.InvariantCulture);
+        }
+    }
+}

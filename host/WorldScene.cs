@@ -1,0 +1,1 @@
+namespace RunMoRun { public static class WorldScene { public static void Build(WorldDefinition definition) { } } }
