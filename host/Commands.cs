@@ -107,6 +107,9 @@ namespace RunMoRun
             var loose = Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text) && Owner(t) == null).Select(t => t.name + "=\"" + t.text.Replace("\n", " ") + "\"");
             if (loose.Any()) { text.AppendLine("texts: " + string.Join(", ", loose)); }
 
+            foreach (ProgressBar bar in Object.FindObjectsOfType<ProgressBar>()) { text.AppendLine("progress " + bar.name + ": " + ProgressBar.ProgressToString(bar.Progress) + (bar.BestProgress > 0 ? ", best " + ProgressBar.ProgressToString(bar.BestProgress) : "")); }
+            foreach (HighScoreItem row in Object.FindObjectsOfType<HighScoreItem>().Where(r => r.background.color == r.userColor)) { text.AppendLine("your row: " + row.nameId.text); }
+
             GoldenMos coins = TorravioData.User.goldenMos;
             text.AppendLine("coins: banked " + coins.Saved + ", session " + coins.session + ", shown " + coins.TotalSession);
 
@@ -114,7 +117,13 @@ namespace RunMoRun
             if (player)
             {
                 Vector3 p = player.transform.position;
-                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: ({0:0.0}, {1:0.0}) {2}, lives {3}", p.x, p.y, player.CurrentState, (int)GameSession.lives));
+                var powers = new[] { player.Powerups.HasProtectiveShieldRaw ? "shield" : null, player.Powerups.HasMagnet ? "magnet" : null, player.Powerups.HasTripleJump ? "triple jump" : null }.Where(n => n != null);
+                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: ({0:0.0}, {1:0.0}) {2}, lives {3}", p.x, p.y, player.CurrentState, (int)GameSession.lives) + (powers.Any() ? ", powers: " + string.Join(", ", powers) : ""));
+                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "view: camera x {0:0.0}", Camera.main.transform.position.x) + string.Concat(Object.FindObjectsOfType<ParallaxBackground>().Select(b => string.Format(CultureInfo.InvariantCulture, ", {0} x {1:0.0}", b.name, b.transform.position.x))));
+            }
+            foreach (MovableHazard hazard in Object.FindObjectsOfType<MovableHazard>())
+            {
+                text.AppendLine(string.Format(CultureInfo.InvariantCulture, "hazard {0} moving: x {1:0.0}", hazard.name, hazard.transform.position.x));
             }
             return text.ToString();
         }

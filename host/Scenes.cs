@@ -45,6 +45,7 @@ namespace RunMoRun
             var camera = SceneKit.Add<Camera>("Main Camera", null);
             camera.tag = "MainCamera";
             Component component = new GameObject(type.Name).AddComponent(type);
+            if (component is SocialScoringTests scoring) { scoring.leaderboardID = SocialNetworkUtil.LEADERBOARD_ID; }
             foreach (var field in component.GetType().GetFields().Where(f => f.FieldType == typeof(WorldDefinition)))
             {
                 field.SetValue(component, Resources.LoadAll<WorldDefinition>("World Definitions").OrderBy(w => w.index).First());

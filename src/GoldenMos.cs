@@ -37,8 +37,12 @@ public class GoldenMos
 
     #region Session
 
+    /// <summary>
+    /// Adds coins earned in the world, times the store's coin boost.
+    /// </summary>
     public void AddSession (int value, bool dispatch, bool popup)
     {
+        value *= GameSession.coinMultiplier;
         this.session += value;
 
         if (popup)    { SpawnCoinPopup(value); }

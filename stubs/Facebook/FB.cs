@@ -1,5 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, Facebook.MiniJSON): a local sign-in and Graph service.
-// Init answers at once, Login signs a local user in, Feed records the post, API keeps the scores posted to
+// Init answers at once, Login signs a local user in (fails when the device is offline), Feed records the post, API keeps the scores posted to
 // /me/scores (in memory, for this run) and answers /app/scores with them as Graph JSON. Nothing leaves the machine.
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +39,7 @@ namespace Facebook
 
 		public static void Login(string scope = "", FacebookDelegate callback = null)
 		{
+			if (Host.Offline) { Debug.Log("[Facebook] login failed: offline"); callback?.Invoke(new FBResult("", "offline")); return; }
 			UserId = LocalId;
 			Debug.Log("[Facebook] logged in as " + LocalName + " (" + LocalId + "), permissions: " + scope);
 			callback?.Invoke(new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", LocalId } })));

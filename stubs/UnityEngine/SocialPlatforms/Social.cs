@@ -1,5 +1,5 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms) as a local leaderboard service:
-// the local user signs in at once, ReportScore keeps each user's best score per leaderboard (in memory, for this run),
+// the local user signs in at once (fails when the device is offline), ReportScore keeps each user's best score per leaderboard (in memory, for this run),
 // leaderboards rank the stored scores (rank 1 = highest) and answer the requested range and user scope.
 using System;
 using System.Collections.Generic;
@@ -104,9 +104,9 @@ namespace UnityEngine.SocialPlatforms
 
 		public void Authenticate(Action<bool> callback)
 		{
-			authenticated = true;
-			Debug.Log("[Social] signed in as " + userName);
-			callback?.Invoke(true);
+			authenticated = !Host.Offline;
+			Debug.Log(authenticated ? "[Social] signed in as " + userName : "[Social] sign-in failed: offline");
+			callback?.Invoke(authenticated);
 		}
 	}
 
