@@ -101,7 +101,6 @@ namespace RunMoRun
         /// </summary>
         private static BarbershopScreen BuildBarbershop(Transform root)
         {
-
             BarberStoreButton store = R("StoreButton", root).gameObject.AddComponent<BarberStoreButton>();
             store.goldenMos = Label("StoreButtonCoins", store.transform);
             store.itemContainer = R("StoreItem", store.transform);
@@ -138,7 +137,6 @@ namespace RunMoRun
             var list = view.GetComponent<ScrollList>();
             list.horizontal = false;
             SceneKit.Set(list, "startIndex", -1);   // no snap on the first layout: the screen scrolls to the last played world
-            list.indexCounter = Label("WorldIndex", select.transform);
             RectTransform content = R("Content", view, typeof(VerticalLayoutGroup), typeof(ContentSizeFitter));
             content.anchorMin = new Vector2(0, 1);
             content.anchorMax = Vector2.one;
