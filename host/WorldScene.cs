@@ -74,6 +74,10 @@ namespace RunMoRun
             K.Set(player, "doubleJumpEffect", true);
             K.Set(player, "hairColor", new Color(0.3f, 0.2f, 0.1f));
             player.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
+            // the prefab animates the child that draws the runner: its root holds no Animator (RequireComponent adds one
+            // only when the script is added to an object), so Complete()'s local jump moves the drawing, not the runner
+            UnityEngine.Object.DestroyImmediate(player.GetComponent<Animator>());
+            K.Add<Animator>("Animator", player.transform);
             K.Add<SpriteRenderer>("CharacterShadow", player.transform).sprite = K.Blank;
             K.Add<SpriteRenderer>("Visibility", player.transform).gameObject.AddComponent<VisibilityCallback>();
             K.Fill(player);

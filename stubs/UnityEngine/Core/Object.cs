@@ -25,6 +25,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
 
 		public static void Destroy(Object obj, float t = 0) { if (obj) Engine.destroys.Add((obj, Time.time + t)); }
+		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			var go = obj as GameObject ?? (obj as Component)?.gameObject;
