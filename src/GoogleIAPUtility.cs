@@ -37,7 +37,6 @@ public static class GoogleIAPUtility
 				purchase_Failed();
 				return;
 			}
-			IAPUtility.PurchaseItem(productID);
 			decimal price;
 			decimal.TryParse(product.price.TrimStart('$'), NumberStyles.Number, CultureInfo.InvariantCulture, out price);
 			AnalyticsUtility.LogTransaction(productID, price, "USD", null, null);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -45,7 +46,8 @@ namespace RunMoRun.Tests
                 // the game's one-time start (config, billing, ads) runs to its end once, so no test sees it half done
                 bool ready = false;
                 ApplicationUtil.Initialize(() => ready = true);
-                for (int i = 0; i < 600 && !ready; i++) { Host.Step(); }
+                // (the config's answer comes on another thread: give it wall-clock time too)
+                for (int i = 0; i < 3000 && !ready; i++) { Host.Step(); Thread.Sleep(1); }
                 initialized = true;
                 Host.Reset();
                 TorravioData.Load();

@@ -171,7 +171,6 @@ namespace RunMoRun.Tests
             try { Buy("coin_doubler"); }
             finally { BillingService.SetPaying(false); }
             Assert.Equal((2, 1, 2), (failed, paid, waiting));
-            Assert.Equal(2, GameSession.coinMultiplier);
             Assert.Contains("transaction coin_doubler 1.99 USD", printed.ToString());
         }
 

@@ -32,7 +32,6 @@ public class AudioController : MonoBehaviour
 	public static bool soundMuted { get; private set; }
 
 	public static bool DoesInstanceExist() { return instance != null; }
-	public static AudioObject GetCurrentMusic() { return music; }
 
 	public static AudioObject Play(string audioID, float volume = 1, float delay = 0, float startTime = 0)
 	{
