@@ -14,7 +14,6 @@ using Malee.Hive.UI;
 using Malee.Pooling;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace RunMoRun
 {

@@ -58,7 +58,7 @@ namespace RunMoRun
         /// <summary>
         /// Presses the active, interactable object of that name as Unity's EventSystem would.
         /// </summary>
-        public static bool Click(string name, TextWriter output)
+        private static void Click(string name, TextWriter output)
         {
             GameObject target = Object.FindObjectsOfType<Transform>()
                 .Select(t => t.gameObject)
@@ -69,14 +69,14 @@ namespace RunMoRun
             if (!target)
             {
                 output.WriteLine("no active object named \"" + name + "\"");
-                return false;
+                return;
             }
 
             Selectable selectable = target.GetComponent<Selectable>();
             if (selectable && !selectable.interactable)
             {
                 output.WriteLine("\"" + name + "\" is not interactable");
-                return false;
+                return;
             }
 
             var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
@@ -84,20 +84,18 @@ namespace RunMoRun
             foreach (var handler in target.GetComponents<IPointerUpHandler>()) { handler.OnPointerUp(data); }
             foreach (var handler in target.GetComponents<IPointerClickHandler>()) { handler.OnPointerClick(data); }
             Host.Step();
-            return true;
         }
 
         /// <summary>
         /// What a player would see: the active screens and their texts, the coins, the runner.
         /// </summary>
-        public static string Show()
+        private static string Show()
         {
             var text = new StringBuilder();
             text.AppendLine("scene: " + Host.CurrentScene);
 
             foreach (UIScreen screen in Object.FindObjectsOfType<UIScreen>())
             {
-                if (screen.GetComponentInParent<ScreenCollection>() == null && screen.transform.parent != null && screen.transform.parent.GetComponentInParent<UIScreen>() != null) { continue; }
                 var texts = screen.GetComponentsInChildren<Text>()
                     .Where(t => !string.IsNullOrEmpty(t.text) && Owner(t) == screen)
                     .Select(t => t.name + "=\"" + t.text.Replace("\n", " ") + "\"");

@@ -169,7 +169,7 @@ namespace RunMoRun
         }
 
         /// <summary>
-        /// A level: its bounds (12 units high around the ground) and its checkpoint, a tall trigger at x on the ground.
+        /// A level: its bounds (y -4 to 10 around the ground) and its checkpoint, a tall trigger at x on the ground.
         /// </summary>
         static Transform Level(Transform world, int number, float min, float max, float checkpointX)
         {

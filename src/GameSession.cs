@@ -107,7 +107,7 @@ public static class GameSession
 
         private readonly List<ISessionObject> objects = new List<ISessionObject>();
 
-        // kept past a checkpoint: put back on every respawn
+        // kept past a checkpoint (ClearObjects) until they are put back
         private readonly List<ISessionObject> persistent = new List<ISessionObject>();
 
         public void Add(ISessionObject obj, bool keepAtCheckpoint)

@@ -59,7 +59,7 @@ public class GoldenMos
     { SetSession(0); }
 
     /// <summary>
-    /// Banks the session's coins (a checkpoint is saved).
+    /// Banks the session's coins (a checkpoint is saved, or the world completed).
     /// </summary>
     public void BankSession ()
     {
@@ -86,18 +86,15 @@ public class GoldenMos
     }
 
     public void AddSaved (int value, bool dispatch)
-    { ChangeSaved(value, dispatch); }
-
-    public void UseSaved (int value, bool dispatch)
-    { ChangeSaved(-value, dispatch); }
-
-    void ChangeSaved (int value, bool dispatch)
     {
         this.saved += value;
         TorravioData.Save();
 
         if (dispatch) { DispatchChange(); }
     }
+
+    public void UseSaved (int value, bool dispatch)
+    { AddSaved(-value, dispatch); }
 
     #endregion
 

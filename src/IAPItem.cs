@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using GooglePlayBilling;
 
@@ -18,7 +17,6 @@ public class IAPItem : ScriptableObject
     public string displayName;
     public string carouselName;
 
-    [NonSerialized]
     private bool purchased;
 
     public string GetID()

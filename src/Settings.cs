@@ -1,12 +1,10 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// The player's settings: music and sound on or off, kept in PlayerPrefs.
 /// </summary>
 public static class Settings
 {
-    [Serializable]
     public class SettingsData
     {
         public bool musicOn = true;

@@ -13,7 +13,7 @@ public static class TorravioData
     public class GameData
     {
         public UserData user = new UserData();
-        public WorldData[] worlds = new WorldData[0];
+        public WorldData[] worlds = new WorldData[WorldData.WORLDS];
         public int lastPlayedWorld = -1;
         public bool hasPlayedWorld;
     }
@@ -44,17 +44,14 @@ public static class TorravioData
     public static void Load ()
     {
         string json = PlayerPrefs.GetString(KEY, string.Empty);
-        data = string.IsNullOrEmpty(json) ? new GameData() : JsonSerializer.Deserialize<GameData>(json, options);
-
-        if (data.worlds.Length != WorldData.WORLDS)
+        if (!string.IsNullOrEmpty(json))
         {
-            WorldData[] worlds = new WorldData[WorldData.WORLDS];
-            for (int i = 0; i < worlds.Length; i++)
-            {
-                worlds[i] = i < data.worlds.Length ? data.worlds[i] : new WorldData { locked = i > 0 };
-            }
-            data.worlds = worlds;
+            data = JsonSerializer.Deserialize<GameData>(json, options);
+            return;
         }
+
+        data = new GameData();
+        for (int i = 0; i < data.worlds.Length; i++) { data.worlds[i] = new WorldData { locked = i > 0 }; }
     }
 
     public static void Save ()

@@ -23,12 +23,6 @@ public class WorldObject : SingletonBehaviour<WorldObject>
 
     private LevelObject currentLevel;
 
-    private GameAnalytics analytics;
-
-    private Vector2 worldMin;
-
-    private Vector2 worldMax;
-
     public WorldDefinition Definition
     {
         get { return definition; }
@@ -46,20 +40,11 @@ public class WorldObject : SingletonBehaviour<WorldObject>
         get { return levels.Length; }
     }
 
-    public Vector2 WorldMin
-    {
-        get { return worldMin; }
-    }
+    public Vector2 WorldMin { get; private set; }
 
-    public Vector2 WorldMax
-    {
-        get { return worldMax; }
-    }
+    public Vector2 WorldMax { get; private set; }
 
-    public GameAnalytics Analytics
-    {
-        get { return analytics; }
-    }
+    public GameAnalytics Analytics { get; private set; }
 
     protected override void Awake()
     {
@@ -71,26 +56,26 @@ public class WorldObject : SingletonBehaviour<WorldObject>
 
         Difficulty difficulty = data.GetDifficulty();
 
-        worldMin = levels[0].levelMin;
+        WorldMin = levels[0].levelMin;
 
-        worldMax = levels[0].levelMax;
+        WorldMax = levels[0].levelMax;
 
         for (int i = 0; i < levels.Length; i++)
         {
             // the saved checkpoint is where the player starts
             levels[i].Checkpoint.Initialize(i == data.checkpoint, i, difficulty);
 
-            worldMin = Vector2.Min(worldMin, levels[i].levelMin);
+            WorldMin = Vector2.Min(WorldMin, levels[i].levelMin);
 
-            worldMax = Vector2.Max(worldMax, levels[i].levelMax);
+            WorldMax = Vector2.Max(WorldMax, levels[i].levelMax);
         }
 
-        analytics = new GameAnalytics();
+        Analytics = new GameAnalytics();
     }
 
     private void Start()
     {
-        analytics.Reset(definition);
+        Analytics.Reset(definition);
 
         GameUI.GetScreen<GameScreen>().progressBar.ShowCheckpoints(levels, null);
     }
@@ -157,8 +142,8 @@ public class WorldObject : SingletonBehaviour<WorldObject>
     public Vector2 GetWorldPositionRatio(Vector3 position, Vector2 screenSizeHalf)
     {
         return new Vector2(
-            Mathf.InverseLerp(worldMin.x + screenSizeHalf.x, worldMax.x - screenSizeHalf.x, position.x),
-            Mathf.InverseLerp(worldMin.y + screenSizeHalf.y, worldMax.y - screenSizeHalf.y, position.y));
+            Mathf.InverseLerp(WorldMin.x + screenSizeHalf.x, WorldMax.x - screenSizeHalf.x, position.x),
+            Mathf.InverseLerp(WorldMin.y + screenSizeHalf.y, WorldMax.y - screenSizeHalf.y, position.y));
     }
 
     #endregion
@@ -229,7 +214,7 @@ public class WorldObject : SingletonBehaviour<WorldObject>
 
     public void ShowCheckpointStatus(CheckpointState state, bool showStatus)
     {
-        analytics.HitCheckpoint(currentLevel.index, state, false);
+        Analytics.HitCheckpoint(currentLevel.index, state, false);
 
         if (showStatus)
         {
@@ -270,7 +255,7 @@ public class WorldObject : SingletonBehaviour<WorldObject>
 
         TorravioData.Save();
 
-        analytics.HitCheckpoint(currentLevel.index, CheckpointState.Unlocked, true);
+        Analytics.HitCheckpoint(currentLevel.index, CheckpointState.Unlocked, true);
 
         DOVirtual.DelayedCall(2f, () => GameUI.GetScreen<CompletePopup>().Push());
     }

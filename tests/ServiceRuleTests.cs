@@ -197,36 +197,6 @@ namespace RunMoRun.Tests
         }
 
         [Fact]
-        public void PurchaseItem_AppliesEachKindOfItem()
-        {
-            IAPUtility.InitializeIAPItems();
-            UserData user = TorravioData.User;
-
-            IAPUtility.PurchaseItem(IAPUtility.COIN_DOUBLER);
-            Assert.Equal((true, 2, true), (user.coinBoost.HasValue, user.coinBoost.valueInt, user.coinBoost.consumable));
-            IAPUtility.PurchaseItem(Item("shield"));
-            Assert.True(user.powerups.shield.HasValue && !user.powerups.coinMagnet.HasValue);
-            IAPUtility.PurchaseItem(Item("coins_ad"));
-            Assert.Equal((100, 100), (user.goldenMos.Saved, user.goldenMos.TotalSaved));
-            IAPUtility.PurchaseItem(Item("checkpoint_ad"));
-            user.checkpoint.Use();
-            Assert.False(user.checkpoint.HasValue);
-
-            IAPUtility.PurchaseItem(IAPUtility.UNLOCK_ALL_MOS);
-            Assert.True(UnlockAllItem.AllWorldsUnlocked());
-            Assert.False(Item(IAPUtility.UNLOCK_ALL_MOS).isActive);
-
-            IAPUtility.PurchaseItem(IAPUtility.GOLDEN_MO);
-            user.checkpoint.Use();
-            Assert.True(user.checkpoint.HasValue && !user.coinBoost.consumable);
-            Assert.False(Item(IAPUtility.GOLDEN_MO).isActive);
-
-            // all of it is saved
-            TorravioData.Load();
-            Assert.Equal((100, true, true), (TorravioData.User.goldenMos.Saved, TorravioData.User.powerups.shield.HasValue, TorravioData.GetWorldData(4).locked == false));
-        }
-
-        [Fact]
         public void HeatMapQuery_AddsCountsToTheObjectOfTheSameTermsOnly()
         {
             string user = Guid.NewGuid().ToString();

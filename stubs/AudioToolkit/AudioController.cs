@@ -10,10 +10,10 @@ public delegate void AudioObjectDelegate(AudioObject audioObject);
 public class AudioObject
 {
 	internal float wait;
+	internal readonly string audioID;
 
 	internal AudioObject(string audioID, float delay) { this.audioID = audioID; wait = delay; }
 
-	public string audioID { get; private set; }
 	public float pitch = 1;
 	public AudioObjectDelegate completelyPlayedDelegate;
 
@@ -28,8 +28,7 @@ public class AudioController : MonoBehaviour
 	static AudioObject music;
 	static string musicName;
 
-	public static bool musicEnabled { get; private set; } = true;
-	public static bool soundMuted { get; private set; }
+	static bool musicEnabled = true, soundMuted;
 
 	public static bool DoesInstanceExist() { return instance != null; }
 
@@ -85,14 +84,8 @@ public class AudioController : MonoBehaviour
 		return audio;
 	}
 
-	void Awake()
-	{
-		if (instance == null) instance = this;
-	}
-
 	void Update()
 	{
-		if (instance != this) return;
 		var done = new List<AudioObject>();
 		foreach (var a in playing) if ((a.wait -= Time.unscaledDeltaTime) < 0) done.Add(a);
 		playing.RemoveAll(done.Contains);

@@ -113,19 +113,12 @@ namespace DG.Tweening
 			ShortcutExtensions.Make(null, () => getter(), v => setter(v), duration, (f, e) => f + (endValue - f) * e);
 
 		public static bool IsTweening(object target) => tweens.Exists(t => t.alive && t.target == target);
-
-		internal static int Kill(object target, bool complete)
-		{
-			var list = tweens.FindAll(t => t.alive && t.target == target);
-			foreach (var t in list) t.Kill(complete);
-			return list.Count;
-		}
 	}
 
 	public static class DOVirtual
 	{
-		public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true) =>
-			DOTween.Add(new Tweener { duration = delay, unscaled = ignoreTimeScale, onComplete = callback });
+		public static Tween DelayedCall(float delay, TweenCallback callback) =>
+			DOTween.Add(new Tweener { duration = delay, unscaled = true, onComplete = callback });
 	}
 
 	public static class TweenSettingsExtensions
@@ -160,7 +153,7 @@ namespace DG.Tweening
 		static Tweener To(Transform t, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 end, float d) =>
 			Make(t, get, set, d, (f, e) => Vector3.LerpUnclamped(f, end, e));
 
-		public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
+		public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration) =>
 			To(t, () => t.localPosition, v => t.localPosition = v, endValue, duration);
 
 		public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) =>
@@ -178,8 +171,8 @@ namespace DG.Tweening
 			return d > 180 ? d - 360 : d < -180 ? d + 360 : d;
 		}
 
-		public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType = PathType.CatmullRom, PathMode pathMode = PathMode.Sidescroller2D, int resolution = 10) =>
-			Make(t, () => t.position, v => t.position = v, duration, CatmullRom(path, System.Math.Max(1, resolution)));
+		public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution) =>
+			Make(t, () => t.position, v => t.position = v, duration, CatmullRom(path, resolution));
 
 		// The path starts where the target is; it moves along it at constant speed.
 		static Func CatmullRom(Vector3[] wps, int res)
@@ -215,7 +208,7 @@ namespace DG.Tweening
 			};
 		}
 
-		public static Tweener DOLocalJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false) =>
+		public static Tweener DOLocalJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration) =>
 			Make(t, () => t.localPosition, v => t.localPosition = v, duration, (f, e) =>
 			{
 				var p = Vector3.LerpUnclamped(f, endValue, e);
@@ -225,14 +218,13 @@ namespace DG.Tweening
 				return p;
 			});
 
-		public static Tweener DOShakeScale(this Transform t, float duration, float strength = 1, int vibrato = 10, float randomness = 90) =>
-			Make(t, () => t.localScale, v => t.localScale = v, duration, Shake(duration, Vector3.one * strength, vibrato, randomness, true));
+		public static Tweener DOShakeScale(this Transform t, float duration, float strength) =>
+			Make(t, () => t.localScale, v => t.localScale = v, duration, Shake(duration, Vector3.one * strength, 10, 90, true));
 
-		public static Tweener DOShakeAnchorPos(this RectTransform t, float duration, float strength = 100, int vibrato = 10, float randomness = 90, bool snapping = false)
+		public static Tweener DOShakeAnchorPos(this RectTransform t, float duration, float strength, int vibrato, float randomness, bool snapping)
 		{
 			var shake = Shake(duration, Vector3.one * strength, vibrato, randomness, false);
-			return Make(t, () => t.anchoredPosition, v => t.anchoredPosition = snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v, duration,
-				(f, e) => (Vector2)shake(f, e));
+			return Make(t, () => t.anchoredPosition, v => t.anchoredPosition = v, duration, (f, e) => (Vector2)shake(f, e));
 		}
 
 		// Offsets at vibrato * duration points, each turned roughly against the last by randomness and shrinking to zero.
@@ -257,14 +249,14 @@ namespace DG.Tweening
 		}
 
 		// Swings the scale out by punch and back, vibrato half-waves fading out; swings back are scaled by elasticity.
-		public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) =>
+		public static Tweener DOPunchScale(this Transform t, Vector3 punch, float duration, int vibrato, float elasticity) =>
 			Make(t, () => t.localScale, v => t.localScale = v, duration, (f, e) =>
 			{
-				float w = Mathf.Sin(e * Mathf.PI * System.Math.Max(1, vibrato));
+				float w = Mathf.Sin(e * Mathf.PI * vibrato);
 				return f + punch * ((1 - e) * (w < 0 ? w * elasticity : w));
 			});
 
-		public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) =>
+		public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration) =>
 			Make(t, () => t.anchoredPosition, v => t.anchoredPosition = v, duration, (f, e) => Vector2.LerpUnclamped(f, endValue, e));
 
 		public static Tweener DOColor(this Graphic g, Color endValue, float duration) =>
@@ -282,7 +274,10 @@ namespace DG.Tweening
 		public static Tweener DOOrthoSize(this Camera c, float endValue, float duration) =>
 			Make(c, () => c.orthographicSize, v => c.orthographicSize = v, duration, (f, e) => f + (endValue - f) * e);
 
-		public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+		public static void DOKill(this Component target, bool complete = false)
+		{
+			foreach (var t in DOTween.tweens.FindAll(x => x.alive && x.target == target)) t.Kill(complete);
+		}
 	}
 }
 
@@ -295,7 +290,6 @@ namespace DG.Tweening.Core.Easing
 		// The eased progress (0 at the start, 1 at the end) at time of duration; period is in time units (0 = default).
 		public static float Evaluate(Ease ease, EaseFunction customEase, float time, float duration, float overshootOrAmplitude, float period)
 		{
-			if (customEase != null) return customEase(time, duration, overshootOrAmplitude, period);
 			if (duration <= 0) return 1;
 			float t = time / duration, a = overshootOrAmplitude, u = 1 - t;
 			switch (ease)

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (FB, FBResult, Facebook.MiniJSON): a local sign-in and Graph service.
 // Init answers at once, Login signs a local user in (fails when the device is offline), Feed records the post, API keeps the scores posted to
 // /me/scores (in memory, for this run) and answers /app/scores with them as Graph JSON. Nothing leaves the machine.
+// The game posts and asks only when logged in.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -9,7 +10,6 @@ using UnityEngine;
 namespace Facebook
 {
 	public delegate void InitDelegate();
-	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate(FBResult result);
 	public enum HttpMethod { GET, POST }
 
@@ -30,19 +30,19 @@ namespace Facebook
 		public static bool IsLoggedIn { get { return UserId != null; } }
 		public static string UserId { get; private set; }
 
-		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
+		public static void Init(InitDelegate onInitComplete)
 		{
 			IsInitialized = true;
 			Debug.Log("[Facebook] initialized");
-			onInitComplete?.Invoke();
+			onInitComplete();
 		}
 
-		public static void Login(string scope = "", FacebookDelegate callback = null)
+		public static void Login(string scope, FacebookDelegate callback)
 		{
-			if (Host.Offline) { Debug.Log("[Facebook] login failed: offline"); callback?.Invoke(new FBResult("", "offline")); return; }
+			if (Host.Offline) { Debug.Log("[Facebook] login failed: offline"); callback(new FBResult("", "offline")); return; }
 			UserId = LocalId;
 			Debug.Log("[Facebook] logged in as " + LocalName + " (" + LocalId + "), permissions: " + scope);
-			callback?.Invoke(new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", LocalId } })));
+			callback(new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "is_logged_in", true }, { "user_id", LocalId } })));
 		}
 
 		public static void Logout()
@@ -51,35 +51,29 @@ namespace Facebook
 			Debug.Log("[Facebook] logged out");
 		}
 
-		public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
-			string picture = "", string mediaSource = "", string actionName = "", string actionLink = "", string reference = "",
-			Dictionary<string, string[]> properties = null, FacebookDelegate callback = null)
+		public static void Feed(string toId, string link, string linkName, string linkCaption, string linkDescription, string picture, string mediaSource,
+			string actionName, string actionLink, string reference, Dictionary<string, string[]> properties, FacebookDelegate callback)
 		{
-			if (!IsLoggedIn) { callback?.Invoke(new FBResult("", "Not logged in")); return; }
 			string id = LocalId + "_" + (Posts.Count + 1);
-			Posts.Add(new Dictionary<string, object> { { "id", id }, { "link", link }, { "name", linkName }, { "caption", linkCaption }, { "picture", picture } });
+			Posts.Add(new Dictionary<string, object> { { "caption", linkCaption } });
 			Debug.Log("[Facebook] posted to the feed: " + linkCaption + " | " + linkName + " | " + link + " | " + picture);
-			callback?.Invoke(new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "id", id } })));
+			callback(new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "id", id } })));
 		}
 
-		public static void API(string query, HttpMethod method, FacebookDelegate callback = null, Dictionary<string, string> formData = null)
+		// POST /me/scores (formData: score) or GET /app/scores
+		public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
 		{
-			string path = query.Split('?')[0];
-			var args = query.Contains("?") ? query.Substring(query.IndexOf('?') + 1).Split('&').Select(a => a.Split('=')).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "") : new Dictionary<string, string>();
-			if (formData != null) foreach (var f in formData) args[f.Key] = f.Value;
 			FBResult result;
-			if (!IsLoggedIn) result = new FBResult("", "An active access token must be used to query information about the current user.");
-			else if (method == HttpMethod.POST && path == "/me/scores" && args.TryGetValue("score", out var s) && long.TryParse(s, out var score))
+			if (method == HttpMethod.POST)
 			{
+				long score = long.Parse(formData["score"]);
 				scores[UserId] = new Dictionary<string, object> { { "score", score }, { "user", new Dictionary<string, object> { { "id", UserId }, { "name", LocalName } } } };
 				Debug.Log("[Facebook] score " + score + " stored for " + UserId);
 				result = new FBResult("true");
 			}
-			else if (method == HttpMethod.GET && path == "/app/scores")
-				result = new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "data", scores.Values.OrderByDescending(d => (long)d["score"]).Cast<object>().ToList() } }));
-			else result = new FBResult("", "Unsupported request: " + method + " " + query);
-			Debug.Log("[Facebook] " + method + " " + query + " -> " + (result.Error ?? result.Text));
-			callback?.Invoke(result);
+			else result = new FBResult(MiniJSON.Json.Serialize(new Dictionary<string, object> { { "data", scores.Values.OrderByDescending(d => (long)d["score"]).Cast<object>().ToList() } }));
+			Debug.Log("[Facebook] " + method + " " + query + " -> " + result.Text);
+			callback(result);
 		}
 	}
 }

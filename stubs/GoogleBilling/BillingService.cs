@@ -9,7 +9,6 @@ namespace GooglePlayBilling
 {
 	public class BillingProduct
 	{
-		public string productId;
 		public string price;
 	}
 
@@ -22,33 +21,30 @@ namespace GooglePlayBilling
 		static readonly Dictionary<string, BillingProduct> products = new Dictionary<string, BillingProduct>();
 		static bool paying;
 
-		public static bool IsConnected { get; private set; }
-
 		public static void Connect(string[] productIds, Action<bool> onConnected)
 		{
 			products.Clear();
-			foreach (var id in productIds.Where(prices.ContainsKey)) products[id] = new BillingProduct { productId = id, price = prices[id] };
-			IsConnected = true;
-			Debug.Log("[billing] connected: " + string.Join(", ", products.Values.Select(p => p.productId + " " + p.price)));
-			onConnected?.Invoke(true);
+			foreach (var id in productIds.Where(prices.ContainsKey)) products[id] = new BillingProduct { price = prices[id] };
+			Debug.Log("[billing] connected: " + string.Join(", ", products.Select(p => p.Key + " " + p.Value.price)));
+			onConnected(true);
 		}
 
 		public static BillingProduct GetProduct(string productId)
 		{
-			return IsConnected && productId != null && products.TryGetValue(productId, out var p) ? p : null;
+			return productId != null && products.TryGetValue(productId, out var p) ? p : null;
 		}
 
 		public static void Purchase(string productId, Action<bool, string> onResult)
 		{
 			string error = GetProduct(productId) == null ? "Unknown product" : paying ? null : "Payment declined";
 			Debug.Log("[billing] purchase " + productId + ": " + (error ?? "paid"));
-			onResult?.Invoke(error == null, error);
+			onResult(error == null, error);
 		}
 
 		public static void Restore(Action<bool, string[]> onResult)
 		{
 			Debug.Log("[billing] restore: nothing to restore");
-			onResult?.Invoke(true, new string[0]);
+			onResult(true, new string[0]);
 		}
 
 		/// <summary>Only tests call this: purchases then succeed.</summary>

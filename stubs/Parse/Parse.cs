@@ -26,36 +26,25 @@ namespace Parse
 
 		public static Task<ParseConfig> GetAsync()
 		{
-			try
-			{
-				string file = Path.Combine(System.AppContext.BaseDirectory, "Parse", "parse-config.json");
-				string text = File.ReadAllText(file);
-				var json = Facebook.MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
-				if (json == null) throw new ParseException("The config file is not a JSON object: " + file);
-				current = new ParseConfig(json);
-				PlayerPrefs.SetString(CacheKey, Facebook.MiniJSON.Json.Serialize(json));
-				Debug.Log("[Parse] config fetched: " + json.Count + " values");
-				return Task.FromResult(current);
-			}
-			catch (System.Exception e) { return Task.FromException<ParseConfig>(e); }
+			var json = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Parse", "parse-config.json")));
+			current = new ParseConfig(json);
+			PlayerPrefs.SetString(CacheKey, Facebook.MiniJSON.Json.Serialize(json));
+			Debug.Log("[Parse] config fetched: " + json.Count + " values");
+			return Task.FromResult(current);
 		}
 
 		public bool TryGetValue<T>(string key, out T result)
 		{
 			result = default;
 			if (!values.TryGetValue(key, out var value)) return false;
-			return ParseObject.TryConvert(value, out result);
+			try { result = (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture); return true; }
+			catch (System.Exception) { return false; }
 		}
 
 		public override string ToString()
 		{
 			return "{" + string.Join(", ", values.Select(v => v.Key + "=" + v.Value)) + "}";
 		}
-	}
-
-	public class ParseException : System.Exception
-	{
-		public ParseException(string message) : base(message) { }
 	}
 
 	public class ParseObject
@@ -68,19 +57,11 @@ namespace Parse
 		internal string ClassName { get; private set; }
 		string objectId;
 
-		public object this[string key]
-		{
-			get { return values[key]; }
-			set { values[key] = value; }
-		}
+		public object this[string key] { set { values[key] = value; } }
 
 		public bool ContainsKey(string key) { return values.ContainsKey(key); }
 
-		public T Get<T>(string key)
-		{
-			if (!TryConvert(values[key], out T result)) throw new System.InvalidCastException(key + " is not a " + typeof(T).Name);
-			return result;
-		}
+		public T Get<T>(string key) => (T)values[key];
 
 		public Task SaveAsync()
 		{
@@ -94,14 +75,6 @@ namespace Parse
 		}
 
 		internal object Value(string key) { return values.TryGetValue(key, out var v) ? v : null; }
-
-		internal static bool TryConvert<T>(object value, out T result)
-		{
-			result = default;
-			if (value is T t) { result = t; return true; }
-			try { result = (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture); return true; }
-			catch (System.Exception) { return false; }
-		}
 	}
 
 	public class ParseQuery<T> where T : ParseObject

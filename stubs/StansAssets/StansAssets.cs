@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public enum MNDialogResult { RATED, REMIND, DECLINED }
+public enum MNDialogResult { RATED }
 
 public static class SPShareUtility
 {

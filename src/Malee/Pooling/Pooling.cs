@@ -68,12 +68,9 @@ namespace Malee.Pooling
       {
         yield return null;
       }
-      while (particles && particles.isPlaying);
+      while (particles.isPlaying);
 
-      if (particles)
-      {
-        Despawn(particles);
-      }
+      Despawn(particles);
     }
 
     #endregion
@@ -96,10 +93,7 @@ namespace Malee.Pooling
     {
       yield return new WaitForSeconds(delay);
 
-      if (instance)
-      {
-        Deactivate(instance);
-      }
+      Deactivate(instance);
     }
 
     #endregion
@@ -115,8 +109,6 @@ namespace Malee.Pooling
       {
         pools[name]     = pool = new List<GameObject>();
       }
-
-      pool.RemoveAll(item => !item);
 
       var instance      = pool.Find(item => !item.activeSelf);
 

@@ -1,4 +1,5 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): supported, ready once initialized; an ad "plays" at once and finishes.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): supported, ready once initialized; an ad "plays" at once and
+// finishes (so one is never showing between calls). The game shows one only when ready.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -15,9 +16,9 @@ namespace UnityEngine.Advertisements
 		static bool initialized;
 
 		public static bool isSupported { get { return true; } }
-		public static bool isShowing { get; private set; }
+		public static bool isShowing => false;
 
-		public static void Initialize(string appId, bool testMode = false)
+		public static void Initialize(string appId)
 		{
 			initialized = true;
 			Debug.Log("[Unity Ads] initialized: " + appId);
@@ -25,18 +26,10 @@ namespace UnityEngine.Advertisements
 
 		public static bool IsReady(string placementId = null) { return initialized; }
 
-		public static void Show(string placementId = null, ShowOptions showOptions = null)
+		public static void Show(string placementId, ShowOptions showOptions)
 		{
-			var result = ShowResult.Failed;
-			if (IsReady(placementId) && !isShowing)
-			{
-				isShowing = true;   // the ad plays to its end at once
-				Debug.Log("[Unity Ads] showing an ad: " + (placementId ?? "default placement"));
-				isShowing = false;
-				result = ShowResult.Finished;
-			}
-			Debug.Log("[Unity Ads] show result: " + result);
-			if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(result);
+			Debug.Log("[Unity Ads] showing an ad: " + (placementId ?? "default placement") + ", result " + ShowResult.Finished);
+			showOptions.resultCallback(ShowResult.Finished);
 		}
 	}
 }

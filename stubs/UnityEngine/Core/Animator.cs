@@ -21,34 +21,20 @@ namespace UnityEngine
 		[NonSerialized] string state;
 		[NonSerialized] float stateTime;
 		[NonSerialized] bool entering;
-		public float speed = 1;
 
-		/// <summary>Stand-in only: the name of the state last played.</summary>
-		public string CurrentState => state;
 		/// <summary>Stand-in only: an animation event — SendMessage(function) on this GameObject when <paramref name="state"/> has played for <paramref name="time"/> seconds (0 = on entering).</summary>
 		public void AddEvent(string state, float time, string function) => events.Add((state, time, function));
 		/// <summary>Stand-in only: a StateMachineBehaviour whose OnStateEnter runs when <paramref name="state"/> starts playing.</summary>
 		public void AddBehaviour(string state, StateMachineBehaviour behaviour) => behaviours.Add((state, behaviour));
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { state = stateName; stateTime = 0; entering = true; }
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(names.TryGetValue(stateNameHash, out var n) ? n : stateNameHash.ToString(), layer, normalizedTime);
+		public void Play(int stateNameHash) => Play(names[stateNameHash]);
 
-		T Get<T>(int id) => parameters.TryGetValue(id, out var v) && v is T t ? t : default;
-		public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
 		public void SetBool(int id, bool value) => parameters[id] = value;
-		public bool GetBool(string name) => Get<bool>(StringToHash(name));
-		public bool GetBool(int id) => Get<bool>(id);
-		public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
 		public void SetFloat(int id, float value) => parameters[id] = value;
-		public float GetFloat(string name) => Get<float>(StringToHash(name));
-		public float GetFloat(int id) => Get<float>(id);
 		public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => parameters[id] = value;
-		public int GetInteger(string name) => Get<int>(StringToHash(name));
-		public int GetInteger(int id) => Get<int>(id);
 		public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
 		public void SetTrigger(int id) => parameters[id] = true;
-		public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
 		public void ResetTrigger(int id) => parameters[id] = false;
 
 		void Update()
@@ -58,12 +44,12 @@ namespace UnityEngine
 			if (entering)
 			{
 				entering = false;
-				foreach (var b in behaviours.ToArray()) if (b.state == s) b.behaviour.OnStateEnter(this, new AnimatorStateInfo { shortNameHash = StringToHash(s) }, 0);
+				foreach (var b in behaviours.ToArray()) if (b.state == s) b.behaviour.OnStateEnter(this, default, 0);
 				Fire(s, float.NegativeInfinity, 0);
 				if (s != state || entering) return;
 			}
 			float prev = stateTime;
-			stateTime += Time.deltaTime * speed;
+			stateTime += Time.deltaTime;
 			Fire(s, prev, stateTime);
 		}
 		void Fire(string s, float from, float to)
@@ -73,7 +59,7 @@ namespace UnityEngine
 		}
 	}
 
-	public struct AnimatorStateInfo { public int shortNameHash { get; internal set; } }
+	public struct AnimatorStateInfo { }
 
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{

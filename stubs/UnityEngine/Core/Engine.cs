@@ -12,13 +12,13 @@ namespace UnityEngine
 	/// <summary>Unity's part, driven by the host program and tests (stand-in only).</summary>
 	public static class Host
 	{
-		static string data, res;
+		static string data;
 		public static string DataFolder
 		{
 			get => data ??= Environment.GetEnvironmentVariable("RUNMORUN_DATA") is { Length: > 0 } d ? d : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".runmorun");
 			set { data = value; PlayerPrefs.loaded = false; }
 		}
-		public static string ResourcesFolder { get => res ??= Path.Combine(AppContext.BaseDirectory, "Resources"); set => res = value; }
+		public static string ResourcesFolder { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("RUNMORUN_OFFLINE") == "1";
 		public static void RegisterScene(string name, Action build) => Engine.scenes[name] = build;
 		public static bool HasScene(string name) => Engine.scenes.ContainsKey(name);
@@ -69,7 +69,7 @@ namespace UnityEngine
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
-		internal static readonly List<(Object obj, float at)> destroys = new List<(Object, float)>();
+		internal static readonly List<Object> destroys = new List<Object>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static string scene, pendingScene;
 		internal static bool building, inFrame, inFixed;
@@ -91,20 +91,15 @@ namespace UnityEngine
 		{
 			var m = Find(target.GetType(), name);
 			if (m == null) return false;
-			try
-			{
-				var r = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
-				if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
-			}
+			try { m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg }); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			catch (ArgumentException e) { Debug.LogError($"Failed to call function {name} of class {target.GetType().Name}: {e.Message}"); }
 			return true;
 		}
-		internal static void Message(IEnumerable<GameObject> gos, string name, object value, SendMessageOptions options)
+		// the game sends with DontRequireReceiver only
+		internal static void Message(IEnumerable<GameObject> gos, string name, object value)
 		{
-			bool any = false;
-			foreach (var g in gos.ToArray()) foreach (var c in g.comps.ToArray()) if (!c.destroyed) any |= Send(c, name, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {name} has no receiver!");
+			foreach (var g in gos.ToArray()) foreach (var c in g.comps.ToArray()) if (!c.destroyed) Send(c, name, value);
 		}
 		#endregion
 
@@ -135,6 +130,11 @@ namespace UnityEngine
 				if (c is MonoBehaviour m) StopCoroutines(m);
 			}
 			foreach (var t in go.transform.children.ToArray()) if (t.go.active) Sleep(t.go);
+		}
+		internal static void Changed(GameObject go, bool was)
+		{
+			bool now = go.activeInHierarchy;
+			if (was && !now) Sleep(go); else if (!was && now) Awaken(go);
 		}
 		internal static void StopCoroutines(MonoBehaviour m) { foreach (var c in coroutines.ToArray()) if (ReferenceEquals(c.owner, m)) c.Stop(); }
 
@@ -192,9 +192,9 @@ namespace UnityEngine
 				}
 				invokes.RemoveAll(i => i.owner.destroyed);
 			}
-			else if (o is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-			else if (o is Component c)
+			else
 			{
+				var c = (Component)o;
 				if (c.live) { c.live = false; Send(c, "OnDisable"); }
 				if (c is MonoBehaviour m) { StopCoroutines(m); invokes.RemoveAll(i => ReferenceEquals(i.owner, m)); }
 				if (c.awoken) Send(c, "OnDestroy");
@@ -202,21 +202,12 @@ namespace UnityEngine
 				components.Remove(c);
 				c.destroyed = true;
 			}
-			else o.destroyed = true;
 		}
 
 		internal static Object Clone(Object original)
 		{
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<Object, Object>();
-			var src = original as GameObject ?? (original as Component)?.gameObject;
-			if (src is null)
-			{
-				var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				Serializer.Copy(original, copy, map);
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			var src = original as GameObject ?? ((Component)original).gameObject;
 			var pairs = new List<(Component, Component)>();
 			GameObject CloneGo(GameObject s, Transform p)
 			{
@@ -304,9 +295,9 @@ namespace UnityEngine
 		}
 		static void Destroys()
 		{
-			var due = destroys.Where(d => d.at <= Time.time).ToList();
-			destroys.RemoveAll(d => d.at <= Time.time);
-			foreach (var d in due) DestroyNow(d.obj);
+			var due = destroys.ToArray();
+			destroys.Clear();
+			foreach (var d in due) DestroyNow(d);
 		}
 		#endregion
 	}

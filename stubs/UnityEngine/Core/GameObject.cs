@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get => _transform; internal set => _transform = value; }
-		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value)
@@ -33,8 +32,7 @@ namespace UnityEngine
 			if (active == value || destroyed) return;
 			bool was = activeInHierarchy;
 			active = value;
-			bool now = activeInHierarchy;
-			if (was && !now) Engine.Sleep(this); else if (!was && now) Engine.Awaken(this);
+			Engine.Changed(this, was);
 		}
 		public Component AddComponent(Type type) => Engine.AddComponent(this, type);
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -51,8 +49,8 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Engine.Tree(this, includeInactive).SelectMany(g => g.comps).OfType<T>().ToArray();
 
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.Message(new[] { this }, methodName, value, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.Message(Engine.Tree(this, false), methodName, null, options);
+		public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.Message(new[] { this }, methodName, value);
+		public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.Message(Engine.Tree(this, false), methodName, null);
 	}
 
 	public class Component : Object
@@ -63,12 +61,11 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag { get => go.tag; set => go.tag = value; }
+		public string tag { set => go.tag = value; }
 		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
 	}
@@ -108,11 +105,10 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time });
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public sealed class WaitForEndOfFrame { }
+	public sealed class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;

@@ -21,18 +21,16 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public static implicit operator bool(Object o) => o is not null && !o.destroyed;
 
-		public static Object Instantiate(Object original) => Engine.Clone(original);
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
 
-		public static void Destroy(Object obj, float t = 0) { if (obj) Engine.destroys.Add((obj, Time.time + t)); }
+		public static void Destroy(Object obj) { if (obj) Engine.destroys.Add(obj); }
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			var go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go) go.keep = true;
 		}
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectsOfType(typeof(T)).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var r = new List<Object>();
@@ -59,10 +57,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
-	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum SendMessageOptions { DontRequireReceiver }
+	public enum Space { World }
+	public enum RuntimePlatform { Android = 11 }
+	public enum TextAnchor { UpperCenter, MiddleLeft, MiddleRight, LowerCenter }
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
@@ -75,18 +73,14 @@ namespace UnityEngine
 		public RequireComponent(Type a, Type b) { m_Type0 = a; m_Type1 = b; }
 		public RequireComponent(Type a, Type b, Type c) { m_Type0 = a; m_Type1 = b; m_Type2 = c; }
 	}
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-	public class CreateAssetMenu : Attribute { public string menuName, fileName; public int order; }
+	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order) { } }
+	public class CreateAssetMenu : Attribute { }
 	public abstract class PropertyAttribute : Attribute { }
-	public class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 }
 
 namespace UnityEngine.Serialization
 {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class FormerlySerializedAsAttribute : Attribute
-	{
-		public string oldName { get; }
-		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-	}
+	// no field of the game carries it; Player.cs has the namespace in its usings
+	public class FormerlySerializedAsAttribute : Attribute { }
 }

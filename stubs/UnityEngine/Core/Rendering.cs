@@ -6,30 +6,27 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
+		public Color backgroundColor;
 		static readonly System.Collections.Generic.List<Camera> enabledCameras = new System.Collections.Generic.List<Camera>();
 		void OnEnable() => enabledCameras.Add(this);
 		void OnDisable() => enabledCameras.Remove(this);
 		// the first enabled camera tagged "MainCamera"
 		public static Camera main => enabledCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
-		public float aspect => (float)Screen.width / Screen.height;
 		// half extents of the (orthographic) view
-		Vector2 Half => new Vector2(orthographicSize * aspect, orthographicSize);
+		Vector2 Half => new Vector2(orthographicSize * Screen.width / Screen.height, orthographicSize);
 		public Vector3 ViewportToWorldPoint(Vector3 v)
 		{
 			var h = Half;
 			return transform.position + transform.rotation * new Vector3((v.x * 2 - 1) * h.x, (v.y * 2 - 1) * h.y, v.z);
 		}
-		public Vector3 WorldToViewportPoint(Vector3 w)
+		public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z));
+		public Vector3 WorldToScreenPoint(Vector3 w)
 		{
 			var l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
 			var h = Half;
-			return new Vector3(l.x / h.x / 2 + 0.5f, l.y / h.y / 2 + 0.5f, l.z);
+			return new Vector3((l.x / h.x / 2 + 0.5f) * Screen.width, (l.y / h.y / 2 + 0.5f) * Screen.height, l.z);
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z));
-		public Vector3 WorldToScreenPoint(Vector3 w) { var v = WorldToViewportPoint(w); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
 	}
 
 	public class Renderer : Component
@@ -65,42 +62,41 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; } // in pixels from the rect's corner
-		public float pixelsPerUnit { get; private set; } = 100;
-		public Bounds bounds => new Bounds((rect.size / 2 - pivot) / pixelsPerUnit, rect.size / pixelsPerUnit);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture ? texture.name : "" };
+		public float pixelsPerUnit => 100;
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
+			new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), name = texture ? texture.name : "" };
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, RGB565 = 7 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { RGBA32 = 4, RGB565 = 7 }
+	public enum FilterMode { Bilinear }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
-		public FilterMode filterMode = FilterMode.Bilinear;
+		public int width { get; protected set; }
+		public int height { get; protected set; }
+		public FilterMode filterMode;
 	}
 
+	// the game reads and writes pixels inside the texture only
 	public sealed class Texture2D : Texture
 	{
 		Color[] pixels;
-		public TextureFormat format { get; private set; }
+		readonly bool opaque;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; opaque = format == TextureFormat.RGB565; }
 		Color[] P => pixels ??= new Color[width * height];
-		bool Opaque => format == TextureFormat.RGB24 || format == TextureFormat.RGB565;
-		Color Store(Color c) { if (Opaque) c.a = 1; return c; }
-		public Color GetPixel(int x, int y) => P[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) P[y * width + x] = Store(c); }
+		Color Store(Color c) { if (opaque) c.a = 1; return c; }
+		public Color GetPixel(int x, int y) => P[y * width + x];
+		public void SetPixel(int x, int y, Color c) => P[y * width + x] = Store(c);
 		public Color32[] GetPixels32() => P.Select(c => (Color32)c).ToArray();
-		public void SetPixels32(Color32[] colors) { for (int i = 0; i < P.Length && i < colors.Length; i++) P[i] = Store(colors[i]); }
+		public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length; i++) P[i] = Store(colors[i]); }
 		public void Apply() { }
 	}
 
 	public sealed class ParticleSystem : Component
 	{
 		public float duration = 5, startLifetime = 5, startSpeed = 5, playbackSpeed = 1;
-		public bool loop = true, playOnAwake = true;
+		public bool loop = true;
 		public Color startColor = Color.white;
 		[NonSerialized] bool playing;
 		[NonSerialized] float elapsed;
@@ -108,7 +104,7 @@ namespace UnityEngine
 		public void Play() { playing = true; elapsed = 0; }
 		public void Stop() => playing = false;
 		public void Clear() { } // no particles are simulated, so none to clear
-		void OnEnable() { if (playOnAwake) Play(); }
+		void OnEnable() => Play();
 		void OnDisable() => playing = false;
 		// "plays" for its duration (and the life of the last particles) unless it loops
 		void Update()
@@ -122,7 +118,6 @@ namespace UnityEngine
 	public struct Keyframe
 	{
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
 		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
@@ -130,7 +125,6 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		// cubic Hermite between the keys around t, clamped outside them
 		public float Evaluate(float t)
 		{

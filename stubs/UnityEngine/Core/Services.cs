@@ -30,10 +30,10 @@ namespace UnityEngine
 		public static int height => 720;
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Ended }
 	public struct Touch
 	{
-		public int fingerId { get; internal set; }
+		public int fingerId => 0;
 		public Vector2 position { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
@@ -98,32 +98,29 @@ namespace UnityEngine
 
 	[Serializable] public struct LayerMask
 	{
-		internal static readonly Dictionary<int, string> names = new Dictionary<int, string> { { 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" }, { 5, "UI" } };
-		[SerializeField] int m_Mask;
+		internal static readonly Dictionary<int, string> names = new Dictionary<int, string>();   // the host's
+		int m_Mask;
 		public static implicit operator int(LayerMask m) => m.m_Mask;
 		public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
-		public static int NameToLayer(string name) => names.FirstOrDefault(p => p.Value == name) is var p && p.Value != null ? p.Key : -1;
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+		public static int GetMask(params string[] layerNames) { int m = 0; foreach (var p in names) if (layerNames.Contains(p.Value)) m |= 1 << p.Key; return m; }
 	}
 
 	public static class Gizmos
 	{
-		public static Color color { get; set; }
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+		public static Color color;
+		public static Matrix4x4 matrix;
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 
 
-	// A download that never leaves the machine: done on the next frame, error "offline" when Host.Offline, else empty content.
+	// A download that never leaves the machine: done on the next frame, error "offline" when Host.Offline.
 	public class WWW
 	{
 		readonly int frame = Time.frameCount;
 		readonly bool offline = Host.Offline;
-		public WWW(string url) { this.url = url; }
-		public string url { get; }
+		public WWW(string url) { }
 		public bool isDone => Time.frameCount > frame;
 		public string error => isDone && offline ? "offline" : null;
-		public string text => isDone && !offline ? "" : null;
 	}
 }

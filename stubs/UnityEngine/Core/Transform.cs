@@ -21,7 +21,7 @@ namespace UnityEngine
 		public virtual Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
+		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value.x, value.y, value.z); }
 		public Vector3 position
 		{
 			get => _parent is null ? localPosition : _parent.TransformPoint(localPosition);
@@ -33,8 +33,7 @@ namespace UnityEngine
 			set => m_LocalRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
 		public Vector3 lossyScale => _parent is null ? m_LocalScale : Vector3.Scale(_parent.lossyScale, m_LocalScale);
-		public Matrix4x4 localToWorldMatrix => _parent is null ? Local : _parent.localToWorldMatrix * Local;
-		Matrix4x4 Local => Matrix4x4.TRS(localPosition, m_LocalRotation, m_LocalScale);
+		public Matrix4x4 localToWorldMatrix => default; // read only for gizmos, which are never drawn
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -49,13 +48,9 @@ namespace UnityEngine
 		}
 		static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? 0 : a.x / s.x, s.y == 0 ? 0 : a.y / s.y, s.z == 0 ? 0 : a.z / s.z);
 
-		public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(x, y, z);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q; else rotation = q * rotation;
-		}
+		public void Translate(Vector3 v) => position += rotation * v;
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void Rotate(float x, float y, float z, Space relativeTo) => rotation = Quaternion.Euler(x, y, z) * rotation; // Space.World
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -72,8 +67,7 @@ namespace UnityEngine
 				m_LocalScale = p is null ? ws : Div(ws, p.lossyScale);
 				position = wp;
 			}
-			bool now = go.activeInHierarchy;
-			if (was && !now) Engine.Sleep(go); else if (!was && now) Engine.Awaken(go);
+			Engine.Changed(go, was);
 		}
 		public Transform Find(string name)
 		{
@@ -103,7 +97,6 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		[SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100), m_Pivot = new Vector2(0.5f, 0.5f);
-		public enum Axis { Horizontal, Vertical }
 
 		public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
 		public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
@@ -127,9 +120,8 @@ namespace UnityEngine
 				return new Rect(-Vector2.Scale(m_Pivot, size), size);
 			}
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		internal void SetSizeWithCurrentAnchors(int i, float size)
 		{
-			int i = (int)axis;
 			var s = m_SizeDelta;
 			s[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
 			m_SizeDelta = s;

@@ -43,7 +43,6 @@ namespace UnityEngine
 		public float r;
 		public bool round;
 		public Vector2 center => (min + max) / 2;
-		public Shape2D Moved(Vector2 d) => new Shape2D { min = min + d, max = max + d, r = r, round = round };
 
 		/// <summary>Whether two shapes overlap or lie within tol of each other.</summary>
 		public static bool Overlap(Shape2D a, Shape2D b, float tol)

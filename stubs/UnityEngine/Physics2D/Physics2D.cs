@@ -10,9 +10,8 @@ namespace UnityEngine
 {
 	public struct RaycastHit2D
 	{
-		public Vector2 point, normal;
+		public Vector2 point;
 		public float distance;
-		public Collider2D collider;
 	}
 
 	public struct ContactPoint2D
@@ -146,7 +145,7 @@ namespace UnityEngine
 		{
 			var none = new ContactPoint2D[0];
 			Send(p.a, message, new Collision2D { collider = p.b, contacts = contact is ContactPoint2D c ? new[] { c } : none });
-			Send(p.b, message, new Collision2D { collider = p.a, contacts = contact is ContactPoint2D o ? new[] { new ContactPoint2D { point = o.point, normal = Vector2.zero - o.normal } } : none });
+			Send(p.b, message, new Collision2D { collider = p.a, contacts = contact is ContactPoint2D o ? new[] { new ContactPoint2D { point = o.point, normal = -o.normal } } : none });
 		}
 
 		/// <summary>A message to the collider's object, and to its body's object when that is another one.</summary>
@@ -160,16 +159,16 @@ namespace UnityEngine
 
 		#region Queries
 
-		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = -1)
+		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
 			=> Cast(origin, Vector2.zero, direction, distance, layerMask, results);
 
-		public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = -1)
+		public static int BoxCastNonAlloc(Vector2 origin, Vector2 size, float angle, Vector2 direction, RaycastHit2D[] results, float distance, int layerMask)
 			=> Cast(origin, new Vector2(Math.Abs(size.x), Math.Abs(size.y)) / 2, direction, distance, layerMask, results);
 
-		public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask = -1)
+		public static int LinecastNonAlloc(Vector2 start, Vector2 end, RaycastHit2D[] results, int layerMask)
 			=> Cast(start, Vector2.zero, end - start, (end - start).magnitude, layerMask, results);
 
-		public static int OverlapAreaNonAlloc(Vector2 pointA, Vector2 pointB, Collider2D[] results, int layerMask = -1)
+		public static int OverlapAreaNonAlloc(Vector2 pointA, Vector2 pointB, Collider2D[] results, int layerMask)
 		{
 			var area = new Shape2D { min = Vector2.Min(pointA, pointB), max = Vector2.Max(pointA, pointB) };
 			int n = 0;
@@ -188,32 +187,29 @@ namespace UnityEngine
 			foreach (var c in Live(layerMask))
 			{
 				var s = c.Shape();
-				if (!Slab(origin, dir, distance, s.min - h, s.max + h, out float t, out Vector2 normal)) continue;
+				if (!Slab(origin, dir, distance, s.min - h, s.max + h, out float t)) continue;
 				Vector2 p = origin + dir * t, lo = Vector2.Max(p - h, s.min), hi = Vector2.Min(p + h, s.max);
-				hits.Add(new RaycastHit2D { point = (lo + hi) / 2, normal = normal, distance = t, collider = c });
+				hits.Add(new RaycastHit2D { point = (lo + hi) / 2, distance = t });
 			}
 			int n = Math.Min(hits.Count, results.Length);
 			hits.OrderBy(x => x.distance).Take(n).ToArray().CopyTo(results, 0);
 			return n;
 		}
 
-		/// <summary>Ray against a box: entry distance and face normal; a ray starting inside hits at 0 with normal -dir.</summary>
-		static bool Slab(Vector2 o, Vector2 dir, float distance, Vector2 min, Vector2 max, out float t, out Vector2 normal)
+		/// <summary>Ray against a box: entry distance; a ray starting inside hits at 0.</summary>
+		static bool Slab(Vector2 o, Vector2 dir, float distance, Vector2 min, Vector2 max, out float t)
 		{
 			float near = float.NegativeInfinity, far = float.PositiveInfinity;
-			int axis = -1;
-			t = 0; normal = -dir;
+			t = 0;
 			for (int k = 0; k < 2; k++)
 			{
 				if (Math.Abs(dir[k]) < 1e-9f) { if (o[k] < min[k] || o[k] > max[k]) return false; continue; }
 				float t1 = (min[k] - o[k]) / dir[k], t2 = (max[k] - o[k]) / dir[k];
-				if (t1 > t2) (t1, t2) = (t2, t1);
-				if (t1 > near) { near = t1; axis = k; }
-				far = Math.Min(far, t2);
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
 			}
-			if (near > far || far < 0 || near > distance) return false;
-			if (near > 0) { t = near; normal = axis == 0 ? new Vector2(-Math.Sign(dir.x), 0) : new Vector2(0, -Math.Sign(dir.y)); }
-			return true;
+			t = Math.Max(near, 0);
+			return near <= far && far >= 0 && near <= distance;
 		}
 
 		#endregion

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ForceMode2D { Force, Impulse }
-	public enum RigidbodyConstraints2D { None = 0, FreezeRotation = 4 }
+	public enum RigidbodyConstraints2D { FreezeRotation = 4 }
 
 	public class Rigidbody2D : Component
 	{
@@ -15,7 +15,6 @@ namespace UnityEngine
 		public bool isKinematic;
 		public RigidbodyConstraints2D constraints;
 		internal Vector2 previous;
-		Vector2 force;
 		float torque;
 
 		public Vector2 position
@@ -24,10 +23,7 @@ namespace UnityEngine
 			set => transform.position = new Vector3(value.x, value.y, transform.position.z);
 		}
 
-		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-		{
-			if (mode == ForceMode2D.Impulse) velocity += force; else this.force += force;
-		}
+		public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force; // the game gives impulses only
 
 		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
 		{
@@ -37,16 +33,15 @@ namespace UnityEngine
 		internal void OnEnable() { if (!registered.Contains(this)) registered.Add(this); }
 		internal void OnDisable() => registered.Remove(this);
 
-		/// <summary>One step: gravity and forces, Unity's linear drag factor 1 / (1 + drag * dt), then the move (kinematic bodies only move).</summary>
+		/// <summary>One step: gravity and torque, Unity's linear drag factor 1 / (1 + drag * dt), then the move (kinematic bodies only move).</summary>
 		internal void Integrate(float dt)
 		{
 			previous = position;
 			if (!isKinematic)
 			{
-				velocity = (velocity + (Physics2D.gravity * gravityScale + force) * dt) / (1 + drag * dt);
+				velocity = (velocity + Physics2D.gravity * gravityScale * dt) / (1 + drag * dt);
 				angularVelocity = (angularVelocity + torque * Mathf.Rad2Deg * dt) / (1 + AngularDrag * dt);
 			}
-			force = Vector2.zero;
 			torque = 0;
 			position = previous + velocity * dt;
 			if (constraints != RigidbodyConstraints2D.FreezeRotation && angularVelocity != 0)

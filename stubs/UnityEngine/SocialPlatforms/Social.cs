@@ -1,6 +1,6 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms) as a local leaderboard service:
 // the local user signs in at once (fails when the device is offline), ReportScore keeps each user's best score per leaderboard (in memory, for this run),
-// leaderboards rank the stored scores (rank 1 = highest) and answer the requested range and user scope.
+// leaderboards rank the stored scores (rank 1 = highest) and answer the requested range at once. The game asks for global all-time scores only.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,31 +19,30 @@ namespace UnityEngine
 		{
 			if (!boards.TryGetValue(board, out var scores)) boards[board] = scores = new List<Score>();
 			var entry = scores.Find(s => s.userID == user.id);
-			if (entry == null) scores.Add(entry = new Score { leaderboardID = board, userID = user.id, value = score });
+			if (entry == null) scores.Add(entry = new Score { userID = user.id, value = score });
 			else entry.value = Math.Max(entry.value, score);
 			Debug.Log("[Social] score " + score + " reported to " + board + " for " + user.id + " (best " + entry.value + ")");
-			callback?.Invoke(true);
+			callback(true);
 		}
 
 		public static ILeaderboard CreateLeaderboard() { return new Leaderboard(); }
 
 		public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
 		{
-			callback?.Invoke(userIDs.Where(id => user.authenticated && id == user.id).Select(id => (IUserProfile)user).ToArray());
+			callback(userIDs.Where(id => user.authenticated && id == user.id).Select(id => (IUserProfile)user).ToArray());
 		}
 
 		public static void ShowLeaderboardUI()
 		{
 			foreach (var board in boards)
-				Debug.Log("[Social] leaderboard " + board.Key + ":" + string.Concat(Ranked(board.Key, UserScope.Global).Select(s => "\n  " + s.rank + ". " + s.userID + " " + s.value)));
+				Debug.Log("[Social] leaderboard " + board.Key + ":" + string.Concat(Ranked(board.Key).Select(s => "\n  " + s.rank + ". " + s.userID + " " + s.value)));
 		}
 
-		// the stored scores of a board in the user scope, ranked from 1 (highest; ties keep report order)
-		internal static List<Score> Ranked(string board, UserScope scope)
+		// the stored scores of a board, ranked from 1 (highest; ties keep report order)
+		internal static List<Score> Ranked(string board)
 		{
 			if (board == null || !boards.TryGetValue(board, out var scores)) return new List<Score>();
-			var ranked = scores.Where(s => scope == UserScope.Global || s.userID == user.id)   // the local user has no friends
-				.OrderByDescending(s => s.value).Select(s => new Score { leaderboardID = board, userID = s.userID, value = s.value }).ToList();
+			var ranked = scores.OrderByDescending(s => s.value).Select(s => new Score { userID = s.userID, value = s.value }).ToList();
 			for (int i = 0; i < ranked.Count; i++) ranked[i].rank = i + 1;
 			return ranked;
 		}
@@ -52,8 +51,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum UserScope { Global, FriendsOnly }
-	public enum TimeScope { Today, Week, AllTime }
+	public enum UserScope { Global }
+	public enum TimeScope { AllTime }
 
 	public struct Range
 	{
@@ -77,7 +76,6 @@ namespace UnityEngine.SocialPlatforms
 
 	public interface IScore
 	{
-		string leaderboardID { get; }
 		long value { get; }
 		string userID { get; }
 		int rank { get; }
@@ -112,28 +110,24 @@ namespace UnityEngine.SocialPlatforms
 
 	class Score : IScore
 	{
-		public string leaderboardID { get; set; }
 		public long value { get; set; }
 		public string userID { get; set; }
 		public int rank { get; set; }
 	}
 
-	// the scores are all of this run, so every time scope answers them all
 	class Leaderboard : ILeaderboard
 	{
 		public string id { get; set; }
 		public UserScope userScope { get; set; }
-		public Range range { get; set; } = new Range(1, 10);
-		public TimeScope timeScope { get; set; } = TimeScope.AllTime;
-		public bool loading { get; private set; }
-		public IScore[] scores { get; private set; } = new IScore[0];
+		public Range range { get; set; }
+		public TimeScope timeScope { get; set; }
+		public bool loading => false;   // scores load at once
+		public IScore[] scores { get; private set; }
 
 		public void LoadScores(Action<bool> callback)
 		{
-			loading = true;
-			scores = Social.Ranked(id, userScope).Where(s => s.rank >= range.from && s.rank < range.from + range.count).ToArray();
-			loading = false;
-			callback?.Invoke(true);
+			scores = Social.Ranked(id).Where(s => s.rank >= range.from && s.rank < range.from + range.count).ToArray();
+			callback(true);
 		}
 	}
 }

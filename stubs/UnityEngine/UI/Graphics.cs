@@ -5,12 +5,12 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay }
 
 	public sealed class Canvas : Behaviour
 	{
 		public RenderMode renderMode;
-		public Camera worldCamera;   // the camera of a ScreenSpaceCamera canvas
+		public Camera worldCamera;   // a camera canvas's (none here: every canvas is an overlay)
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -18,12 +18,13 @@ namespace UnityEngine
 		public float alpha = 1;
 	}
 
+	// the game pads only the left and top
 	[Serializable]
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int left, top;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.top = top; }
 	}
 }
 
@@ -33,15 +34,14 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+		public Color color { get { return m_Color; } set { m_Color = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		[SerializeField] float m_FillAmount = 1;
-		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+		public float fillAmount;
 
 		// the sprite's size in canvas units (a canvas has 100 reference pixels a unit)
 		public void SetNativeSize()
@@ -63,7 +63,7 @@ namespace UnityEngine.UI
 		[SerializeField] string m_Text = "";
 		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public int fontSize = 14;
-		public TextAnchor alignment = TextAnchor.UpperLeft;
+		public TextAnchor alignment;
 	}
 
 	// the drop shadow of a graphic: only switched on and off

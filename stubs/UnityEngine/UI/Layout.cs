@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI layout (UnityEngine.UI): layout groups place and size their children from the children's
-// LayoutElement sizes (min, preferred, flexible), a ContentSizeFitter sizes its object to its preferred size.
+// layout sizes (min, preferred, flexible; a LayoutElement's min height), a ContentSizeFitter sizes its object's height
+// to its preferred size. Only what the game sets is kept: upper-left alignment, no spacing, left/top padding.
 // There is no dirty-tracking: a layout group lays its subtree out every frame (LateUpdate), and a ScrollRect lays out
 // its content whenever it reads its bounds.
 using System.Collections.Generic;
@@ -9,24 +10,19 @@ namespace UnityEngine.UI
 {
 	public class LayoutElement : UIBehaviour
 	{
-		public bool ignoreLayout;
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+		public float minHeight = -1;
 	}
 
 	public class ContentSizeFitter : UIBehaviour
 	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		public FitMode horizontalFit, verticalFit;
+		public enum FitMode { Unconstrained, PreferredSize }
+		public FitMode verticalFit;
 
 		internal void Fit(RectTransform rt)
 		{
-			for (int axis = 0; axis < 2; axis++)
-			{
-				var mode = axis == 0 ? horizontalFit : verticalFit;
-				if (mode == FitMode.Unconstrained) continue;
-				LayoutRebuilder.Sizes(rt, axis, out float min, out float preferred, out float flexible);
-				rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, mode == FitMode.MinSize ? min : preferred);
-			}
+			if (verticalFit == FitMode.Unconstrained) return;
+			LayoutRebuilder.Sizes(rt, 1, out float min, out float preferred, out float flexible);
+			rt.SetSizeWithCurrentAnchors(1, preferred);
 		}
 	}
 
@@ -34,30 +30,18 @@ namespace UnityEngine.UI
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		public RectOffset padding = new RectOffset();
-		public TextAnchor childAlignment = TextAnchor.UpperLeft;
 
-		protected virtual void LateUpdate() { LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)transform); }
+		void LateUpdate() { LayoutRebuilder.ForceRebuildLayoutImmediate((RectTransform)transform); }
 
-		// the children taking part: active, not ignoring layout
+		// the children taking part: the active ones
 		internal List<RectTransform> Children()
 		{
 			var list = new List<RectTransform>();
-			foreach (Transform t in transform)
-			{
-				var e = t.GetComponent<LayoutElement>();
-				if (t is RectTransform rt && t.gameObject.activeInHierarchy && !(e && e.enabled && e.ignoreLayout)) list.Add(rt);
-			}
+			foreach (Transform t in transform) if (t is RectTransform rt && t.gameObject.activeInHierarchy) list.Add(rt);
 			return list;
 		}
 
-		internal float Padding(int axis) { return axis == 0 ? padding.left + padding.right : padding.top + padding.bottom; }
-		// where a block of that size starts inside the padding, by the alignment (left/upper 0, center/middle 0.5, right/lower 1)
-		internal float Offset(int axis, float size)
-		{
-			float align = axis == 0 ? (int)childAlignment % 3 * 0.5f : (int)childAlignment / 3 * 0.5f;
-			float inner = ((RectTransform)transform).rect.size[axis] - Padding(axis);
-			return (axis == 0 ? padding.left : padding.top) + (inner - size) * align;
-		}
+		internal float Padding(int axis) { return axis == 0 ? padding.left : padding.top; }
 
 		internal abstract void Sizes(int axis, out float min, out float preferred, out float flexible);
 		internal abstract void Arrange();
@@ -65,11 +49,10 @@ namespace UnityEngine.UI
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		public float spacing;
-		public bool childForceExpandWidth = true, childForceExpandHeight = true;
+		public bool childForceExpandHeight = true;
 
 		int MainAxis { get { return this is VerticalLayoutGroup ? 1 : 0; } }
-		bool Expand(int axis) { return axis == 0 ? childForceExpandWidth : childForceExpandHeight; }
+		bool Expand(int axis) { return axis == 0 || childForceExpandHeight; }
 
 		void ChildSizes(RectTransform child, int axis, out float min, out float preferred, out float flexible)
 		{
@@ -88,9 +71,8 @@ namespace UnityEngine.UI
 				if (along) { min += cm; preferred += cp; flexible += cf; }
 				else { min = Mathf.Max(min, cm); preferred = Mathf.Max(preferred, cp); flexible = Mathf.Max(flexible, cf); }
 			}
-			float gaps = along && children.Count > 1 ? spacing * (children.Count - 1) : 0;
-			min += Padding(axis) + gaps;
-			preferred += Padding(axis) + gaps;
+			min += Padding(axis);
+			preferred += Padding(axis);
 		}
 
 		internal override void Arrange()
@@ -105,7 +87,7 @@ namespace UnityEngine.UI
 					{
 						ChildSizes(c, axis, out float min, out float preferred, out float flexible);
 						float s = Mathf.Clamp(inner, min, flexible > 0 ? size : preferred);
-						Place(c, axis, Offset(axis, s), s);
+						Place(c, axis, Padding(axis), s);
 					}
 					continue;
 				}
@@ -113,13 +95,13 @@ namespace UnityEngine.UI
 				// short of space: between min and preferred sizes; more than preferred: the rest goes by flexible weight
 				float t = size >= tPreferred || tPreferred == tMin ? 1 : Mathf.InverseLerp(tMin, tPreferred, size);
 				float extra = size > tPreferred && tFlexible > 0 ? (size - tPreferred) / tFlexible : 0;
-				float pos = tFlexible == 0 && size > tPreferred ? Offset(axis, tPreferred - Padding(axis)) : (axis == 0 ? padding.left : padding.top);
+				float pos = Padding(axis);
 				foreach (var c in children)
 				{
 					ChildSizes(c, axis, out float min, out float preferred, out float flexible);
 					float s = Mathf.Lerp(min, preferred, t) + flexible * extra;
 					Place(c, axis, pos, s);
-					pos += s + spacing;
+					pos += s;
 				}
 			}
 		}
@@ -155,20 +137,14 @@ namespace UnityEngine.UI
 				if (child is RectTransform rt) ForceRebuildLayoutImmediate(rt);
 		}
 
-		// the layout sizes of an object: its LayoutElement's values where set (>= 0), else its layout group's, else 0
+		// the layout sizes of an object: its layout group's (else 0), its LayoutElement's min height where set (>= 0)
 		internal static void Sizes(RectTransform rt, int axis, out float min, out float preferred, out float flexible)
 		{
 			min = preferred = flexible = 0;
 			var group = rt.GetComponent<LayoutGroup>();
 			if (group && group.enabled) group.Sizes(axis, out min, out preferred, out flexible);
 			var e = rt.GetComponent<LayoutElement>();
-			if (e && e.enabled)
-			{
-				float m = axis == 0 ? e.minWidth : e.minHeight, p = axis == 0 ? e.preferredWidth : e.preferredHeight, f = axis == 0 ? e.flexibleWidth : e.flexibleHeight;
-				if (m >= 0) min = m;
-				if (p >= 0) preferred = p;
-				if (f >= 0) flexible = f;
-			}
+			if (axis == 1 && e && e.enabled && e.minHeight >= 0) min = e.minHeight;
 			preferred = Mathf.Max(min, preferred);
 		}
 	}

@@ -10,11 +10,6 @@ namespace UnityEngine.UI
 		[SerializeField] bool m_Interactable = true;
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public bool IsInteractable() { return m_Interactable; }
-
-		protected bool Pressable(PointerEventData eventData)
-		{
-			return eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable();
-		}
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -23,9 +18,9 @@ namespace UnityEngine.UI
 
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-		public virtual void OnPointerClick(PointerEventData eventData)
+		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (Pressable(eventData)) onClick.Invoke();
+			if (IsActive() && IsInteractable()) onClick.Invoke();
 		}
 	}
 
@@ -42,9 +37,9 @@ namespace UnityEngine.UI
 			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
 		}
 
-		public virtual void OnPointerClick(PointerEventData eventData)
+		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (Pressable(eventData)) isOn = !isOn;
+			if (IsActive() && IsInteractable()) isOn = !isOn;
 		}
 	}
 }

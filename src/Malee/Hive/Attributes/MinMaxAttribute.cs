@@ -4,18 +4,16 @@ using UnityEngine;
 namespace Malee.Hive.Attributes
 {
   /// <summary>
-  /// Limits a serialized number to a range in the inspector.
+  /// Limits a serialized number to a minimum in the inspector.
   /// </summary>
   [AttributeUsage(AttributeTargets.Field)]
   public class MinMaxAttribute : PropertyAttribute
   {
     public readonly float min;
-    public readonly float max;
 
-    public MinMaxAttribute(float min, float max = float.MaxValue)
+    public MinMaxAttribute(float min)
     {
       this.min        = min;
-      this.max        = max;
     }
   }
 }

@@ -34,10 +34,6 @@ namespace Malee.Hive.UI
     {
     }
 
-    protected virtual void OnDisable()
-    {
-    }
-
     protected virtual void OnDestroy()
     {
     }

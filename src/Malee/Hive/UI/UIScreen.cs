@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Malee.Hive.UI
@@ -13,7 +12,7 @@ namespace Malee.Hive.UI
     #region Properties
 
     /// <summary>
-    /// The ScreenCollection above this screen, else the one that lists it.
+    /// The ScreenCollection above this screen.
     /// </summary>
     public ScreenCollection collection
     {
@@ -24,11 +23,6 @@ namespace Malee.Hive.UI
           for (var parent = transform.parent; parent && !screens; parent = parent.parent)
           {
             screens   = parent.GetComponent<ScreenCollection>();
-          }
-
-          if (!screens)
-          {
-            screens   = Array.Find(FindObjectsOfType<ScreenCollection>(), item => item.Contains(this));
           }
         }
 
@@ -70,16 +64,6 @@ namespace Malee.Hive.UI
     public void Pop()
     {
       collection.Hide(this);
-    }
-
-    public void Replace()
-    {
-      collection.Show(this, ScreenCollection.ScreenType.Replace);
-    }
-
-    public void Swap()
-    {
-      collection.Show(this, ScreenCollection.ScreenType.Swap);
     }
 
     #endregion
