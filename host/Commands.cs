@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace RunMoRun
 {
     /// <summary>
-    /// A player's commands: tap, click NAME, mouse BUTTON X Y, wait SECONDS, show, quit.
+    /// A player's commands: tap, click NAME, drag NAME DX DY, mouse BUTTON X Y, wait SECONDS, show, quit.
     /// </summary>
     public static class Commands
     {
@@ -34,6 +34,11 @@ namespace RunMoRun
                 case "click":
                     Click(rest, output);
                     break;
+                case "drag":
+                    string[] d = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (d.Length < 3) { output.WriteLine("usage: drag NAME DX DY"); break; }
+                    Drag(string.Join(" ", d.Take(d.Length - 2)), new Vector2(Number(d[d.Length - 2]), Number(d[d.Length - 1])), output);
+                    break;
                 case "mouse":
                     string[] m = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     if (m.Length != 3) { output.WriteLine("usage: mouse BUTTON X Y"); break; }
@@ -49,7 +54,7 @@ namespace RunMoRun
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("unknown command: " + words[0] + " (tap, click NAME, mouse BUTTON X Y, wait SECONDS, show, quit)");
+                    output.WriteLine("unknown command: " + words[0] + " (tap, click NAME, drag NAME DX DY, mouse BUTTON X Y, wait SECONDS, show, quit)");
                     break;
             }
             return true;
@@ -60,17 +65,8 @@ namespace RunMoRun
         /// </summary>
         private static void Click(string name, TextWriter output)
         {
-            GameObject target = Object.FindObjectsOfType<Transform>()
-                .Select(t => t.gameObject)
-                .Where(g => g.name == name && g.activeInHierarchy)
-                .OrderBy(g => g.GetComponent<Selectable>() ? 0 : 1)
-                .FirstOrDefault();
-
-            if (!target)
-            {
-                output.WriteLine("no active object named \"" + name + "\"");
-                return;
-            }
+            GameObject target = Find(name, output);
+            if (!target) { return; }
 
             Selectable selectable = target.GetComponent<Selectable>();
             if (selectable && !selectable.interactable)
@@ -84,6 +80,45 @@ namespace RunMoRun
             foreach (var handler in target.GetComponents<IPointerUpHandler>()) { handler.OnPointerUp(data); }
             foreach (var handler in target.GetComponents<IPointerClickHandler>()) { handler.OnPointerClick(data); }
             Host.Step();
+        }
+
+        /// <summary>
+        /// Drags the active object of that name by (DX, DY) screen pixels over a few frames, as Unity's EventSystem would.
+        /// </summary>
+        private static void Drag(string name, Vector2 delta, TextWriter output)
+        {
+            GameObject target = Find(name, output);
+            if (!target) { return; }
+
+            const int frames = 8;
+            Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = start };
+            foreach (var handler in target.GetComponents<IInitializePotentialDragHandler>()) { handler.OnInitializePotentialDrag(data); }
+            for (int frame = 1; frame <= frames; frame++)
+            {
+                data.position = start + delta * frame / frames;
+                // the drag begins where the pointer first moved to, so that first move scrolls nothing
+                if (frame == 1) { foreach (var handler in target.GetComponents<IBeginDragHandler>()) { handler.OnBeginDrag(data); } }
+                foreach (var handler in target.GetComponents<IDragHandler>()) { handler.OnDrag(data); }
+                Host.Step();
+            }
+            foreach (var handler in target.GetComponents<IEndDragHandler>()) { handler.OnEndDrag(data); }
+            Host.Step();
+        }
+
+        /// <summary>
+        /// The active object of that name, a selectable one first.
+        /// </summary>
+        private static GameObject Find(string name, TextWriter output)
+        {
+            GameObject target = Object.FindObjectsOfType<Transform>()
+                .Select(t => t.gameObject)
+                .Where(g => g.name == name && g.activeInHierarchy)
+                .OrderBy(g => g.GetComponent<Selectable>() ? 0 : 1)
+                .FirstOrDefault();
+
+            if (!target) { output.WriteLine("no active object named \"" + name + "\""); }
+            return target;
         }
 
         /// <summary>

@@ -208,19 +208,8 @@ namespace RunMoRun.Tests
             TorravioData.UnlockAllWorlds();
             TorravioData.Save();
             Load("Barbershop");
-            Run("wait 1");
+            Run("wait 1", "drag WorldList 0 400", "wait 2");
             var list = UnityEngine.Object.FindObjectOfType<Malee.Hive.UI.ScrollList>();
-            var data = new UnityEngine.EventSystems.PointerEventData { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left, position = new Vector2(640, 300) };
-            list.OnInitializePotentialDrag(data);
-            list.OnBeginDrag(data);
-            for (int y = 300; y <= 700; y += 50)
-            {
-                data.position = new Vector2(640, y);
-                list.OnDrag(data);
-                Host.Step();
-            }
-            list.OnEndDrag(data);
-            Run("wait 2");
 
             Assert.Equal(1, list.Index);
             Assert.Equal(0.75f, list.verticalNormalizedPosition, 2);

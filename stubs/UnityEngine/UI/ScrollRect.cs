@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI): ScrollRect moves its content inside its view (the scroll rect itself) by
-// drags (a test's pointer events), by inertia and elastic return (LateUpdate, unscaled time) and by vertical normalized
+// drags (the host's drag command), by inertia and elastic return (LateUpdate, unscaled time) and by vertical normalized
 // position. Bounds are in the view's local space; m_ViewBounds, m_ContentBounds and CalculateOffset are read by
 // ScrollList. The game keeps the defaults (elastic, inertia) and an overlay canvas.
 using System;
@@ -10,7 +10,7 @@ namespace UnityEngine.UI
 	public enum CanvasUpdate { PostLayout }
 
 	[RequireComponent(typeof(RectTransform))]
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public enum MovementType { Unrestricted, Elastic }
 
