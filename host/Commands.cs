@@ -17,6 +17,11 @@ namespace RunMoRun
     public static class Commands
     {
         /// <summary>
+        /// Where the player's taps, clicks and drags press: the screen's centre.
+        /// </summary>
+        private static Vector2 Centre => new Vector2(Screen.width / 2f, Screen.height / 2f);
+
+        /// <summary>
         /// Runs one command line; false when the player quits.
         /// </summary>
         public static bool Run(string line, TextWriter output)
@@ -28,7 +33,7 @@ namespace RunMoRun
             switch (words[0])
             {
                 case "tap":
-                    Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));
+                    Host.Touch(Centre);
                     Host.Step();
                     break;
                 case "click":
@@ -75,7 +80,7 @@ namespace RunMoRun
                 return;
             }
 
-            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = new Vector2(Screen.width / 2f, Screen.height / 2f) };
+            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = Centre };
             foreach (var handler in target.GetComponents<IPointerDownHandler>()) { handler.OnPointerDown(data); }
             foreach (var handler in target.GetComponents<IPointerUpHandler>()) { handler.OnPointerUp(data); }
             foreach (var handler in target.GetComponents<IPointerClickHandler>()) { handler.OnPointerClick(data); }
@@ -91,12 +96,11 @@ namespace RunMoRun
             if (!target) { return; }
 
             const int frames = 8;
-            Vector2 start = new Vector2(Screen.width / 2f, Screen.height / 2f);
-            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = start };
+            var data = new PointerEventData { button = PointerEventData.InputButton.Left, position = Centre };
             foreach (var handler in target.GetComponents<IInitializePotentialDragHandler>()) { handler.OnInitializePotentialDrag(data); }
             for (int frame = 1; frame <= frames; frame++)
             {
-                data.position = start + delta * frame / frames;
+                data.position = Centre + delta * frame / frames;
                 // the drag begins where the pointer first moved to, so that first move scrolls nothing
                 if (frame == 1) { foreach (var handler in target.GetComponents<IBeginDragHandler>()) { handler.OnBeginDrag(data); } }
                 foreach (var handler in target.GetComponents<IDragHandler>()) { handler.OnDrag(data); }
