@@ -41,16 +41,17 @@ namespace RunMoRun
                     break;
                 case "drag":
                     string[] d = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    if (d.Length < 3) { output.WriteLine("usage: drag NAME DX DY"); break; }
+                    if (d.Length < 3 || !IsNumber(d[d.Length - 2]) || !IsNumber(d[d.Length - 1])) { output.WriteLine("usage: drag NAME DX DY"); break; }
                     Drag(string.Join(" ", d.Take(d.Length - 2)), new Vector2(Number(d[d.Length - 2]), Number(d[d.Length - 1])), output);
                     break;
                 case "mouse":
                     string[] m = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    if (m.Length != 3) { output.WriteLine("usage: mouse BUTTON X Y"); break; }
+                    if (m.Length != 3 || !int.TryParse(m[0], out _) || !IsNumber(m[1]) || !IsNumber(m[2])) { output.WriteLine("usage: mouse BUTTON X Y"); break; }
                     Host.Mouse(int.Parse(m[0]), new Vector2(Number(m[1]), Number(m[2])));
                     Host.Step();
                     break;
                 case "wait":
+                    if (rest.Length > 0 && !IsNumber(rest)) { output.WriteLine("usage: wait SECONDS"); break; }
                     Host.Run(rest.Length > 0 ? Number(rest) : 1f);
                     break;
                 case "show":
@@ -173,6 +174,11 @@ namespace RunMoRun
         private static float Number(string value)
         {
             return float.Parse(value, CultureInfo.InvariantCulture);
+        }
+
+        private static bool IsNumber(string value)
+        {
+            return float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _);
         }
     }
 }

@@ -151,7 +151,7 @@ namespace RunMoRun
                 made.gameObject.SetActive(false);
                 prefabs.Add(new Pooling<SpawnManager>.Prefab { name = key.ToString(), prefab = made.gameObject });
                 var particles = made.GetComponent<ParticleSystem>();
-                if (particles) { particles.duration = particles.startLifetime = 0.5f; particles.loop = key.Equals(PlayerEffectType.MagnetTrailFX); }
+                if (particles) { K.Set(particles, "length", 0.5f); particles.startLifetime = 0.5f; particles.loop = key.Equals(PlayerEffectType.MagnetTrailFX); }
                 return made.gameObject;
             }
             foreach (Enum key in new Enum[] { EffectType.LandFX, EffectType.JumpFX, EffectType.CoinFX, EffectType.DeathFX, EffectType.HairBurst, EffectType.ShieldPickupFX, EffectType.ShieldPopFX, EffectType.CoinMagnetPickupFX, EffectType.TripleJumpPickupFX, PlayerEffectType.MagnetTrailFX, PlayerEffectType.TripleJumpExplodeFX })

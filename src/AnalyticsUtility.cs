@@ -26,7 +26,7 @@ public class AnalyticsUtility : MonoBehaviour
 	public string BUILD_VERSION;
 
 	private static float gameStart = 0.0f;
-	static float LAST_SHARE = 0.0f;
+	static float LAST_SHARE = float.NegativeInfinity;
 	private static Dictionary<string, float> screenTimes = new Dictionary<string, float>();
 
 	//	INSTANCE
@@ -229,6 +229,7 @@ public class AnalyticsUtility : MonoBehaviour
 		ReportScreenTimers();
 		ResetCheckpointData();
 		PlayerPrefs.SetInt("HAS_CACHED_GAME_DATA", 0);
+		PlayerPrefs.Save();
 	}
 
 	/// <summary>
@@ -368,8 +369,9 @@ public class AnalyticsUtility : MonoBehaviour
 		currentUIScene = arg.name;
 
 		UIScreenNames.Add(arg.name);
+		CacheData(arg.name, 0.0f);
 
-		string name = arg.GetType().ToString();
+		string name = arg.name;
 		if ( !screenTimes.ContainsKey( name ) )
 			screenTimes.Add( name, 0.0f);
 
@@ -382,9 +384,9 @@ public class AnalyticsUtility : MonoBehaviour
 		float timeStart = Time.unscaledTime;
 
 		UIScreenNames.Add(arg.name);
-		if ( screenTimes.ContainsKey( name ) )
+		if ( screenTimes.ContainsKey( arg.name ) )
 		{
-			timeStart =  screenTimes[ name ];
+			timeStart =  screenTimes[ arg.name ];
 		}
 
 		float duration = Time.unscaledTime - timeStart;

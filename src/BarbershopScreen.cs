@@ -67,7 +67,7 @@ public class BarbershopScreen : BaseScreen {
 	private void OnMessageClosed()
 	{
 		message.OnClosed -= OnMessageClosed;
-		if(showCompletionWorld >= 0 && showCompletionWorld < worldSelect.items.Length-1)
+		if(showCompletionWorld >= 0 && showCompletionWorld < worldSelect.items.Length)
 		{
 			worldSelect.ScrollTo(worldSelect.items[showCompletionWorld], false);
 		}

@@ -41,6 +41,6 @@ public class CoinTrail : MonoBehaviour
         particles.Stop();
         particles.Clear();
         particles.Play();
-        SpawnManager.Instance.Despawn(this);
+        SpawnManager.Instance.Despawn(this, time);
     }
 }

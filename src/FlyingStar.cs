@@ -37,7 +37,7 @@ public class FlyingStar : MonoBehaviour
         body.angularVelocity = 0;
         body.AddForce(force, ForceMode2D.Impulse);
         body.AddTorque(angle * 2);
-        float duration = Random.Range(2, 3);
+        float duration = Random.Range(2f, 3f);
         image.DOColor(Color.white, 0.25f);
         transform.DOScale(Vector3.zero, duration).SetEase(Ease.InOutCubic).OnUpdate(() => 
         {

@@ -162,11 +162,17 @@ public class GameCenterUtility : MonoBehaviour
 
 	private IEnumerator HandleWaitOnLeaderboardScores(ILeaderboard leaderboard, GameCenterDataDelegate onSuccess, GameCenterDelegate onFailure)
 	{
-		leaderboard.LoadScores(HandleGameCenterScoresRetrieved);
+		bool loaded = false;
+		leaderboard.LoadScores(result => { HandleGameCenterScoresRetrieved(result); loaded = result; });
 		ApplicationUtil.Log("Loading scores...");
 		while (leaderboard.loading)
 		{
 			yield return new WaitForSeconds(0f);
+		}
+		if (!loaded)
+		{
+			onFailure();
+			yield break;
 		}
 		IScore[] scores = leaderboard.scores;
 		string[] userIDs = new string[scores.Length];

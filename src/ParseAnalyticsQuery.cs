@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -68,7 +69,7 @@ public class ParseAnalyticsQuery
 			for (int i = 0; i < item.values.Length; i++)
 			{
 				object count;
-				counts[item.values[i]] = (counts.TryGetValue(item.values[i], out count) ? (int)count : 0) + 1;
+				counts[item.values[i]] = (counts.TryGetValue(item.values[i], out count) ? Convert.ToInt32(count) : 0) + 1;
 			}
 			parseObject[item.name] = counts;
 			parseObject.SaveAsync();

@@ -126,18 +126,18 @@ public class ParseUtility : MonoBehaviour
                     ApplicationUtil.Log(t.Exception.ToString());
                     ParseException = t.Exception.ToString();
                     ApplicationUtil.LogError("Parse: Failed to fetch. Using Cached Config.");
-                    InitializingParse = false;
                     result = ParseConfig.CurrentConfig;
                     PendingConfig = result;
                     ParseInitializedSuccessfully = false;
+                    InitializingParse = false;
                 }
                 else
                 {
                     ApplicationUtil.Log("Parse: Fetch successful.");
                     result = t.Result;
-                    InitializingParse = false;
                     PendingConfig = result;
                     ParseInitializedSuccessfully = true;
+                    InitializingParse = false;
                 }
             });
         }
@@ -186,6 +186,7 @@ public class ParseUtility : MonoBehaviour
 		{
 			isFirstRequest = false;
 			result = TORRAVIO_MESSAGES[0];
+			torravioMessageIndex = 1 % TORRAVIO_MESSAGES.Count;
 		}
 		else if (random)
 		{

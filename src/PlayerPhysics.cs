@@ -169,7 +169,7 @@ public class PlayerPhysics
   public void GetSizeAndOffset(float ratio, ref Vector2 size, ref Vector2 offset)
   {
     size.y = colliderSize.y * ratio;
-    offset.y = colliderOffset.y + (colliderSize.y - size.y);
+    offset.y = colliderOffset.y + (colliderSize.y - size.y) * 0.5f;
   }
 
   /// <summary>

@@ -356,7 +356,7 @@ public class PlayerTrajectory
       float m0 = (hit.point - oldPosition).magnitude;
       float scale = m0 / m1;
       
-      time -= dt + (dt * scale);
+      time -= dt - (dt * scale);
       this.newPosition = hit.point;
     }
   }

@@ -154,6 +154,7 @@ public class SocialScoreUtility : MonoBehaviour {
 	}
 	
 	private bool IsLoadingScores { get; set; }
+	private bool ScoresLoaded { get; set; }
 	
 	private IEnumerator HandleWaitOnLeaderboardScores( ILeaderboard leaderboard, SocialScoreDataDelegate onSuccess, SocialScoreDelegate onFailure ) {
 		ApplicationUtil.Log ( "Loading scores..." );
@@ -168,6 +169,10 @@ public class SocialScoreUtility : MonoBehaviour {
 		}
 		
 		ApplicationUtil.Log ( "Finished loading scores");
+		if ( !ScoresLoaded ) {
+			onFailure ();
+			yield break;
+		}
 		
 		IScore[] scores = leaderboard.scores;
 		string[] userIDs = new string [ scores.Length ];
@@ -216,6 +221,7 @@ public class SocialScoreUtility : MonoBehaviour {
 	
 	private void HandleSocialScoreScoresRetrieved( bool obj ) {
 		ApplicationUtil.Log ( "Scores retrieved: " + obj );
+		ScoresLoaded = obj;
 		IsLoadingScores = false;
 	}
 	
@@ -246,7 +252,7 @@ public class SocialScoreUtility : MonoBehaviour {
 			pendingData.ID = data[i].ID;
 			pendingData.rank = data[i].rank;
 			pendingData.userName = data[i].userName;
-			pendingData.isFriend = true;
+			pendingData.isFriend = data[i].isFriend;
 			pendingData.score = data[i].score;
 			
 			pendingLeaderboardItems.Add ( pendingData );

@@ -19,7 +19,7 @@ public class VisibilityCallback : MonoBehaviour
         Camera camera = Camera.main;
         if (camera && IsInView(camera) != isVisible)
         {
-            SendMessage(isVisible ? "OnBecameInvisible" : "OnBecameVisible", SendMessageOptions.DontRequireReceiver);
+            SendMessage(isVisible ? "BecameInvisible" : "BecameVisible", SendMessageOptions.DontRequireReceiver);
         }
     }
 
@@ -32,13 +32,13 @@ public class VisibilityCallback : MonoBehaviour
         return bounds.max.x >= min.x && bounds.min.x <= max.x && bounds.max.y >= min.y && bounds.min.y <= max.y;
     }
 
-    private void OnBecameVisible()
+    private void BecameVisible()
     {
         isVisible = true;
         onVisibility.Invoke(true);
     }
 
-    private void OnBecameInvisible()
+    private void BecameInvisible()
     {
         isVisible = false;
         onVisibility.Invoke(false);

@@ -208,7 +208,7 @@ namespace RunMoRun.Tests
             TorravioData.UnlockAllWorlds();
             TorravioData.Save();
             Load("Barbershop");
-            Run("wait 1", "drag WorldList 0 400", "wait 2");
+            Run("wait 1", "drag WorldList 0 200", "wait 2");
             var list = UnityEngine.Object.FindObjectOfType<Malee.Hive.UI.ScrollList>();
 
             Assert.Equal(1, list.Index);
@@ -216,6 +216,12 @@ namespace RunMoRun.Tests
             string view = Run("show");
             Assert.Contains("Chair=\"Barber chair 2\"", view);
             Assert.DoesNotContain("Barber chair 1", view);
+
+            // a short flick carries the list on to the world its speed points at
+            Run("drag WorldList 0 -120", "wait 2");
+            Assert.Equal(0, list.Index);
+            // a typo in a number is told, not thrown
+            Assert.Contains("usage: drag NAME DX DY", Run("drag WorldList 0 x"));
         }
     }
 }

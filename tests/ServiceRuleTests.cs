@@ -98,7 +98,7 @@ namespace RunMoRun.Tests
             Assert.DoesNotContain("", all);
 
             Assert.Equal(all[0], ParseUtility.GetTorravioMessage(true));
-            Assert.Equal(all.Append(all[0]), Enumerable.Range(0, 11).Select(i => ParseUtility.GetTorravioMessage(false)));
+            Assert.Equal(all.Skip(1).Append(all[0]).Append(all[1]), Enumerable.Range(0, 11).Select(i => ParseUtility.GetTorravioMessage(false)));
             Assert.All(Enumerable.Range(0, 20).Select(i => ParseUtility.GetTorravioMessage(true)), message => Assert.Contains(message, all));
         }
 
@@ -131,6 +131,11 @@ namespace RunMoRun.Tests
             Assert.Equal(5, screens.History.Length);
             Assert.Equal(new UIScreen[] { settings, screens.GetScreen<CreditsScreen>(), store, alert, leaderboard }, Enumerable.Range(0, 5).Select(i => screens.History[i].screen));
             Assert.Equal(ScreenCollection.ScreenType.Replace, screens.History[4].type);
+
+            // replaced by the screen it shows, it stays shown
+            Assert.Same(leaderboard, screens.Replace<LeaderboardScreen>());
+            Assert.Same(leaderboard, screens.Current);
+            Assert.True(leaderboard.gameObject.activeSelf);
         }
 
         [Fact]

@@ -109,8 +109,11 @@ namespace RunMoRun.Tests
         public void W2_TapJumpsASecondTapDoubleJumpsAThirdDoesNotAndTheRunnerLandsAndFallsOffEdges()
         {
             Play();
+            float head = player.Physics.HeadPosition.y - player.transform.position.y;
             TapAt(2);
             Assert.True(Until(() => player.CurrentState == Player.State.Jumping, 0.1f));
+            // in the air the runner's box is shorter, within the standing one
+            Assert.True(player.Physics.HeadPosition.y - player.transform.position.y <= head + 0.001f, "the head rose above the standing one");
             Run("wait 0.1", "tap");
             Assert.True(Until(() => player.CurrentState == Player.State.DoubleJumping, 0.1f));
             Run("wait 0.2");

@@ -95,7 +95,9 @@ namespace UnityEngine
 
 	public sealed class ParticleSystem : Component
 	{
-		public float duration = 5, startLifetime = 5, startSpeed = 5, playbackSpeed = 1;
+		public float startLifetime = 5, startSpeed = 5, playbackSpeed = 1;
+		[SerializeField] float length = 5;   // set in the prefab: the engine's duration has no setter
+		public float duration => length;
 		public bool loop = true;
 		public Color startColor = Color.white;
 		[NonSerialized] bool playing;

@@ -192,7 +192,8 @@ namespace Malee.Hive.UI
 
       if (type == ScreenType.Replace)
       {
-        HideActive();
+        HideActive(screen);
+        current       = Current;
       }
 
       if (screen)

@@ -305,7 +305,10 @@ namespace Malee.Hive.UI
       StopMovement();
       SetContentAnchoredPosition(content.anchoredPosition + value * easing);
 
-      UpdateTargetIndex(Vector2.zero);
+      if (clearState)
+      {
+        SetIndex(GetBestIndex(Vector2.zero));
+      }
     }
 
     #endregion

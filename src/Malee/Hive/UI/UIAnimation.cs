@@ -84,6 +84,7 @@ namespace Malee.Hive.UI
           {
             case LoopMode.Once:
               playhead = startFrame;
+              DoComplete();
               break;
 
             case LoopMode.Loop:
