@@ -328,19 +328,19 @@ public class AdvertisingUtility : MonoBehaviour
 	/// Dids the complete rewarded video.
 	/// </summary>
 	/// <param name="location">Location.</param>
-	/// <param name="i">The index.</param>
-	private static void DidCompleteRewardedVideo(CBLocation location, int i)
+	/// <param name="reward">Reward.</param>
+	private static void DidCompleteRewardedVideo(CBLocation location, int reward)
 	{
-		ApplicationUtil.Log("Completed CB video at " + location + " with i " + i );
+		ApplicationUtil.Log("Completed CB video at " + location + " with i " + reward );
 	}
 	
 	/// <summary>
 	/// Dids the display rewarded video.
 	/// </summary>
-	/// <param name="obj">Object.</param>
-	private static void DidDisplayRewardedVideo(CBLocation obj)
+	/// <param name="location">Location.</param>
+	private static void DidDisplayRewardedVideo(CBLocation location)
 	{
-		ApplicationUtil.Log("Displayed CB video at: " + obj.ToString() );
+		ApplicationUtil.Log("Displayed CB video at: " + location.ToString() );
 	}
 	#endregion
 }

@@ -380,7 +380,7 @@ public class AnalyticsUtility : MonoBehaviour
 
 	public static void EndUIState<T>( T arg ) where T : Component
 	{
-		string name = arg.GetType().ToString();
+		string typeName = arg.GetType().ToString();
 		float timeStart = Time.unscaledTime;
 
 		UIScreenNames.Add(arg.name);
@@ -391,7 +391,7 @@ public class AnalyticsUtility : MonoBehaviour
 
 		float duration = Time.unscaledTime - timeStart;
 		CacheData(arg.name, duration);
-		ApplicationUtil.LogWarning( "Ending UI state: " + arg.name + " (" + name + ") for duration: " + duration );
+		ApplicationUtil.LogWarning( "Ending UI state: " + arg.name + " (" + typeName + ") for duration: " + duration );
 	}
 
 	public static void ReportScreenTimers()

@@ -125,10 +125,10 @@ public class GameCenterUtility : MonoBehaviour
 		}
 	}
 
-	private void HandleAuthenticationSuccessful(bool obj)
+	private void HandleAuthenticationSuccessful(bool success)
 	{
-		ApplicationUtil.Log("Authentication completed: " + obj + " for user: " + CurrentUserID);
-		AuthenticationResult = obj;
+		ApplicationUtil.Log("Authentication completed: " + success + " for user: " + CurrentUserID);
+		AuthenticationResult = success;
 		Authenticating = false;
 	}
 
@@ -212,9 +212,9 @@ public class GameCenterUtility : MonoBehaviour
 		onSuccess(data);
 	}
 
-	private static void HandleGameCenterScoresRetrieved(bool obj)
+	private static void HandleGameCenterScoresRetrieved(bool success)
 	{
-		ApplicationUtil.Log("Scores retrieved: " + obj);
+		ApplicationUtil.Log("Scores retrieved: " + success);
 	}
 
 	public static void PostPlayerScore(string leaderboardID, int score, GameCenterDelegate onSuccess, GameCenterDelegate onFailure)

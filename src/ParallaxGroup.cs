@@ -36,9 +36,9 @@ public class ParallaxGroup : MonoBehaviour
 				Vector3 origin  = item.cameraOrigin;
 				Vector3 current = gameCamera.transform.InverseTransformPoint(item.positionOrigin);
 				Vector3 diff    = current - origin;
-				Vector3 position2 = gameCamera.transform.TransformPoint(origin) + diff * item.ratio;
-				position.x = item.xType == ParallaxType.CameraMovement ? position2.x : position.x;
-				position.y = item.yType == ParallaxType.CameraMovement ? position2.y : position.y;
+				Vector3 movementPosition = gameCamera.transform.TransformPoint(origin) + diff * item.ratio;
+				position.x = item.xType == ParallaxType.CameraMovement ? movementPosition.x : position.x;
+				position.y = item.yType == ParallaxType.CameraMovement ? movementPosition.y : position.y;
 			}
 
 			//position relative to camera position, CameraPosition

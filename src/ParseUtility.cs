@@ -169,12 +169,12 @@ public class ParseUtility : MonoBehaviour
 			TORRAVIO_MESSAGES = new List<string>();
 			for (int i = 0; i < TORRAVIO_MESSAGING.Length; i++)
 			{
-				string text = Instance.TryGetData(TORRAVIO_MESSAGING[i], string.Empty);
-				if (string.IsNullOrEmpty(text))
+				string message = Instance.TryGetData(TORRAVIO_MESSAGING[i], string.Empty);
+				if (string.IsNullOrEmpty(message))
 				{
 					continue;
 				}
-				TORRAVIO_MESSAGES.Add(text);
+				TORRAVIO_MESSAGES.Add(message);
 			}
 		}
 		if (TORRAVIO_MESSAGES.Count == 0)

@@ -415,8 +415,8 @@ public class Player : MonoBehaviour
         animator.Death();
         if (accessory) { accessory.Enable(); }
         SpawnManager.Instance.ParticleSystem(EffectType.DeathFX, physics.CenterPosition);
-        ParticleSystem hairState = SpawnManager.Instance.ParticleSystem(EffectType.HairBurst, physics.CenterPosition);
-        hairState.startColor = hairColor;
+        ParticleSystem hairBurst = SpawnManager.Instance.ParticleSystem(EffectType.HairBurst, physics.CenterPosition);
+        hairBurst.startColor = hairColor;
         DoRestart();
     }
 
@@ -431,8 +431,8 @@ public class Player : MonoBehaviour
         
         if(GameSession.User.goldenMos.session > 0) {
             GameUI.GetScreen<GameScreen>().activePowerPanel.Hide(false);
-            float delay2 = GameUI.GetScreen<GameScreen>().PlayCoinFountain(GameSession.User.goldenMos.TotalSession, GameSession.User.goldenMos.Saved);
-            Invoke("RestartLevel",Mathf.Max(delay, delay2));
+            float fountainDelay = GameUI.GetScreen<GameScreen>().PlayCoinFountain(GameSession.User.goldenMos.TotalSession, GameSession.User.goldenMos.Saved);
+            Invoke("RestartLevel",Mathf.Max(delay, fountainDelay));
         }
         else
             Invoke("RestartLevel", delay);

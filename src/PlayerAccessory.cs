@@ -25,8 +25,8 @@ public class PlayerAccessory : MonoBehaviour
         if (!gameObject.activeSelf)
         {
             gameObject.SetActive(true);
-            float time = Mathf.Deg2Rad * angle.Random;
-            Vector2 impulse = new Vector2(Mathf.Cos(time), Mathf.Sin(time)) * force.Random;
+            float radians = Mathf.Deg2Rad * angle.Random;
+            Vector2 impulse = new Vector2(Mathf.Cos(radians), Mathf.Sin(radians)) * force.Random;
             body.velocity = Vector2.zero;
             body.angularVelocity = 0;
             body.AddForce(impulse, ForceMode2D.Impulse);

@@ -352,9 +352,9 @@ public class PlayerTrajectory
       _hit = hit;
 
       // adjust the time by the fraction of the step covered up to the contact point
-      float m1 = length;
-      float m0 = (hit.point - oldPosition).magnitude;
-      float scale = m0 / m1;
+      float stepLength = length;
+      float hitLength = (hit.point - oldPosition).magnitude;
+      float scale = hitLength / stepLength;
       
       time -= dt - (dt * scale);
       this.newPosition = hit.point;

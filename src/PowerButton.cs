@@ -83,11 +83,11 @@ public class PowerButton : GenericButton
 
             TorravioData.User.goldenMos.UseSaved(powerItem.cost, true);
             
-            WorldObject wrapper = WorldObject.Instance;
-            Difficulty difficulty = wrapper.Definition.GetDifficulty();
-            int checkpoint = wrapper.WorldData.HasCheckpoint || GameSession.HasCheckpoint ?
-                wrapper.GetLevel(wrapper.GetPlayer()).Checkpoint.Index : -1;
-            ParseUtility.Analytics.HandlePowerupPurchased(powerItem.powerType, checkpoint, wrapper.Definition.displayName, difficulty);
+            WorldObject world = WorldObject.Instance;
+            Difficulty difficulty = world.Definition.GetDifficulty();
+            int checkpoint = world.WorldData.HasCheckpoint || GameSession.HasCheckpoint ?
+                world.GetLevel(world.GetPlayer()).Checkpoint.Index : -1;
+            ParseUtility.Analytics.HandlePowerupPurchased(powerItem.powerType, checkpoint, world.Definition.displayName, difficulty);
         }
     }
 

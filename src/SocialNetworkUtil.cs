@@ -324,9 +324,9 @@ public static class SocialNetworkUtil
 		rcDialog.Start();
 	}
 
-	private static void OnRateCompleted(MNDialogResult obj)
+	private static void OnRateCompleted(MNDialogResult result)
 	{
-		ApplicationUtil.Log(obj.ToString());
+		ApplicationUtil.Log(result.ToString());
 		onRatingCompleted();
 	}
 

@@ -97,9 +97,9 @@ public class SocialScoreUtility : MonoBehaviour {
 		Authenticating = false;
 	}
 	
-	private void HandleAuthenticationSuccessful( bool obj ) {
-		ApplicationUtil.Log ( "Authentication completed: " + obj + " for user: " + CurrentUserID );
-		AuthenticationResult = obj;
+	private void HandleAuthenticationSuccessful( bool success ) {
+		ApplicationUtil.Log ( "Authentication completed: " + success + " for user: " + CurrentUserID );
+		AuthenticationResult = success;
 		Authenticating = false;
 	}
 	
@@ -219,9 +219,9 @@ public class SocialScoreUtility : MonoBehaviour {
 		onSuccess ( data );
 	}
 	
-	private void HandleSocialScoreScoresRetrieved( bool obj ) {
-		ApplicationUtil.Log ( "Scores retrieved: " + obj );
-		ScoresLoaded = obj;
+	private void HandleSocialScoreScoresRetrieved( bool success ) {
+		ApplicationUtil.Log ( "Scores retrieved: " + success );
+		ScoresLoaded = success;
 		IsLoadingScores = false;
 	}
 	

@@ -39,7 +39,7 @@ public class WorldDefinition : ScriptableObject
         return nextWorld ? nextWorld.cost : cost * 2;
     }
 
-    public int RemaingCostForNextWorld()
+    public int RemainingCostForNextWorld()
     {
         return Mathf.Max(0, GetNextWorldCost() - TorravioData.User.goldenMos.Saved);
     }

@@ -345,7 +345,7 @@ namespace Malee.Hive.UI
 
       var i                       = 0;
       var count                   = content.childCount;
-      var sqrRotationDelta        = Mathf.Infinity;
+      var bestSqrDelta            = Mathf.Infinity;
       var bestIndex               = -1;
       var viewBounds              = (Bounds)       this.viewBounds.GetValue(this);
       var contentBounds           = (Bounds)       this.contentBounds.GetValue(this);
@@ -390,9 +390,9 @@ namespace Malee.Hive.UI
             }
           }
 
-          if (delta < sqrRotationDelta)
+          if (delta < bestSqrDelta)
           {
-            sqrRotationDelta      = delta;
+            bestSqrDelta          = delta;
             bestIndex             = i;
           }
         }
