@@ -244,10 +244,7 @@ public class FacebookUtility : MonoBehaviour
 
 		ApplicationUtil.Log(linkCaption + " " + pictureURL + " " + linkName + " " + link);
 
-		string message = linkCaption;
-		Facebook.FacebookDelegate handleShareCompleted = HandleFacebookShareCompleted;
-
-		FB.Feed(toId: "", link: link, linkName: linkName, linkCaption: message, linkDescription: "", picture: pictureURL, mediaSource: "", actionName: "", actionLink: "", reference: "", properties: null, callback: handleShareCompleted);
+		FB.Feed(toId: "", link: link, linkName: linkName, linkCaption: linkCaption, linkDescription: "", picture: pictureURL, mediaSource: "", actionName: "", actionLink: "", reference: "", properties: null, callback: HandleFacebookShareCompleted);
 	}
 
 	private static void HandleFacebookShareCompleted(FBResult result)

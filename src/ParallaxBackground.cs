@@ -70,7 +70,7 @@ public class ParallaxBackground : MonoBehaviour
 		repeats[0] = transform;
 		for (int i = 1; i < count; i++)
 		{
-			var repeat = (GameObject)Instantiate(gameObject);
+			var repeat = Instantiate(gameObject);
 			repeat.transform.SetParent(parent.transform, false);
 			repeat.transform.localPosition = Vector3.right * i * LocalSize;
 			repeats[i] = repeat.transform;

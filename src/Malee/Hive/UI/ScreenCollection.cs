@@ -67,15 +67,13 @@ namespace Malee.Hive.UI
     public UIScreen Replace(string name)
     {
       var screen      = GetScreen<UIScreen>(name);
-      var history     = Show(screen, ScreenType.Replace);
-      return history;
+      return Show(screen, ScreenType.Replace);
     }
 
     public T Replace<T>() where T : UIScreen
     {
       var screen      = GetScreen<T>();
-      var history     = Show(screen, ScreenType.Replace);
-      return history;
+      return Show(screen, ScreenType.Replace);
     }
 
     #endregion
@@ -85,15 +83,13 @@ namespace Malee.Hive.UI
     public UIScreen Swap(string name)
     {
       var screen      = GetScreen<UIScreen>(name);
-      var history     = Show(screen, ScreenType.Swap);
-      return history;
+      return Show(screen, ScreenType.Swap);
     }
 
     public T Swap<T>() where T : UIScreen
     {
       var screen      = GetScreen<T>();
-      var history     = Show(screen, ScreenType.Swap);
-      return history;
+      return Show(screen, ScreenType.Swap);
     }
 
     #endregion
@@ -103,15 +99,13 @@ namespace Malee.Hive.UI
     public UIScreen Push(string name)
     {
       var screen      = GetScreen<UIScreen>(name);
-      var history     = Show(screen, ScreenType.Stack);
-      return history;
+      return Show(screen, ScreenType.Stack);
     }
 
     public T Push<T>() where T : UIScreen
     {
       var screen      = GetScreen<T>();
-      var history     = Show(screen, ScreenType.Stack);
-      return history;
+      return Show(screen, ScreenType.Stack);
     }
 
     #endregion
@@ -121,8 +115,7 @@ namespace Malee.Hive.UI
     public UIScreen Pop()
     {
       var screen      = Current;
-      var history     = HideScreen(screen);
-      return history;
+      return HideScreen(screen);
     }
 
     #endregion
@@ -223,7 +216,7 @@ namespace Malee.Hive.UI
 
       if (current != screen && OnChanged != null)
       {
-        OnChanged((UIScreen) screen);
+        OnChanged(screen);
       }
 
       return screen;

@@ -180,7 +180,7 @@ namespace Malee.Hive.UI
     {
       if (child)
       {
-        var position  = -(Vector2) ((Vector3) transform.InverseTransformPoint(child.position));
+        var position  = -(Vector2) transform.InverseTransformPoint(child.position);
         return position;
       }
 
