@@ -79,7 +79,7 @@ public class CheckPoint : SpawnPoint
       SetOpen(difficulty != Difficulty.Nightmare, isSpawn);
     }
     // if is the last level it is always open
-    else if(levelIndex == SingletonBehaviour<WorldObject>.Instance.LevelCount - 1)
+    else if(levelIndex == WorldObject.Instance.LevelCount - 1)
     {
       SetOpen(true, false);
     }
@@ -109,7 +109,7 @@ public class CheckPoint : SpawnPoint
     base.Trigger(player);
     
     SocialNetworkUtil.PostScore(TorravioData.User.goldenMos.TotalSaved);
-    SingletonBehaviour<WorldObject>.Instance.OnLevelCheckpoint(LevelObject.GetLevelForObject(this));
+    WorldObject.Instance.OnLevelCheckpoint(LevelObject.GetLevelForObject(this));
     
     // move brothers into position
     for(int i = 0, length = Mathf.Min(6, GameSession.Data.collectedBros.Count); i < length; i++)

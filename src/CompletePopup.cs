@@ -34,7 +34,7 @@ public class CompletePopup : BaseScreen
     {
         base.OnShow();
 
-        SingletonBehaviour<GameCamera>.Instance.ToggleBlur(true);
+        GameCamera.Instance.ToggleBlur(true);
 
         Difficulty difficulty = ApplicationUtil.WorldState.difficulty;
 
@@ -59,7 +59,7 @@ public class CompletePopup : BaseScreen
 
         AudioController.Play("UI_CameraPhoto", 1f, 0.3f, 0f);
 
-        string linkName = "I completed " + SingletonBehaviour<WorldObject>.Instance.Definition.displayName + " " + difficulty.ToString().ToLower() + " level on RUN MO RUN!";
+        string linkName = "I completed " + WorldObject.Instance.Definition.displayName + " " + difficulty.ToString().ToLower() + " level on RUN MO RUN!";
 
         ShareButton.SetContent(new ShareContent()
             {
@@ -74,7 +74,7 @@ public class CompletePopup : BaseScreen
 
     private Texture2D GetShareImage(Difficulty difficulty)
     {
-        background = Resources.Load<Texture2D>(SingletonBehaviour<WorldObject>.Instance.Definition.shareImage);
+        background = Resources.Load<Texture2D>(WorldObject.Instance.Definition.shareImage);
 
         if (difficulty == Difficulty.Easy)
         {

@@ -43,9 +43,9 @@ public class GameScreen : BaseScreen
 
         pauseButton.onClick.AddListener(OnPauseClick);
 
-        world = SingletonBehaviour<WorldObject>.Instance;
+        world = WorldObject.Instance;
 
-        gameCamera = SingletonBehaviour<GameCamera>.Instance;
+        gameCamera = GameCamera.Instance;
 
         MaxBros = GetMaxValue<Bro>();
 
@@ -63,7 +63,7 @@ public class GameScreen : BaseScreen
 
         sessionMos.Value = GameSession.User.goldenMos.TotalSession;
 
-        int value = SingletonBehaviour<WorldObject>.Instance.GetCoinValue() * GameSession.coinMultiplier;
+        int value = WorldObject.Instance.GetCoinValue() * GameSession.coinMultiplier;
 
         if (value > 1)
         {
@@ -177,11 +177,11 @@ public class GameScreen : BaseScreen
 
         float duration = Mathf.Lerp(0.2f, 1.2f, normal);
 
-        CoinFountain fountain = SingletonBehaviour<SpawnManager>.Instance.Spawn<CoinFountain>(EffectType.CoinFountain);
+        CoinFountain fountain = SpawnManager.Instance.Spawn<CoinFountain>(EffectType.CoinFountain);
 
         fountain.transform.SetParent(rectTransform, false);
 
-        fountain.transform.position = UIUtil.UIToWorldPoint(sessionMos.icon.transform.position, gameCamera.Camera, SingletonBehaviour<TorravioGame>.Instance.gameUI.uiCamera, rectTransform);
+        fountain.transform.position = UIUtil.UIToWorldPoint(sessionMos.icon.transform.position, gameCamera.Camera, TorravioGame.Instance.gameUI.uiCamera, rectTransform);
 
         fountain.transform.localRotation = Quaternion.LookRotation(Vector3.up);
 

@@ -15,6 +15,6 @@ public class GameUI : MonoBehaviour
 
     public static T GetScreen<T>() where T : UIScreen
     {
-        return SingletonBehaviour<TorravioGame>.Instance.gameUI.screens.GetScreen<T>();
+        return TorravioGame.Instance.gameUI.screens.GetScreen<T>();
     }
 }

@@ -39,7 +39,7 @@ public class IAPPopup : UIScreenPopup
 
         RectOffset rectOffset = content.padding;
 
-        if (SingletonBehaviour<WorldObject>.Instance.IsWelcomeCheckpoint())
+        if (WorldObject.Instance.IsWelcomeCheckpoint())
         {
             rectOffset.top = 65;
 
@@ -167,11 +167,11 @@ public class IAPPopup : UIScreenPopup
     
         if(state == CheckpointState.Unlocked || state == CheckpointState.UnlockedWithVideo)
         {
-            SingletonBehaviour<WorldObject>.Instance.SaveCheckpoint(state, true);
+            WorldObject.Instance.SaveCheckpoint(state, true);
         }
         else
         {
-            SingletonBehaviour<WorldObject>.Instance.ShowCheckpointStatus(state, true);
+            WorldObject.Instance.ShowCheckpointStatus(state, true);
         }
     }
 }

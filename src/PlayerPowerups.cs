@@ -165,7 +165,7 @@ public class PlayerPowerups
   {
     if(!shield)
     {
-      shield = SingletonBehaviour<SpawnManager>.Instance.Spawn<Shield>(PlayerEffectType.Shield);
+      shield = SpawnManager.Instance.Spawn<Shield>(PlayerEffectType.Shield);
       shield.transform.SetParent(player.transform, false);
       shield.transform.position = player.Physics.DefaultBasePosition;
     }
@@ -173,7 +173,7 @@ public class PlayerPowerups
     shield.Reset(level, player.shieldScale);
     
     // Notify
-    SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.Shield, true);
+    WorldObject.Instance.NotifyPowerUp(PowerupType.Shield, true);
   }
   
   /// <summary>
@@ -186,7 +186,7 @@ public class PlayerPowerups
       shield.TurnOff();
       
       // Notify
-      SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.Shield, false);
+      WorldObject.Instance.NotifyPowerUp(PowerupType.Shield, false);
     }
   }
   
@@ -198,7 +198,7 @@ public class PlayerPowerups
   {
     if(!magnetTrail)
     {
-      magnetTrail = SingletonBehaviour<SpawnManager>.Instance.Spawn<ParticleSystem>(PlayerEffectType.MagnetTrailFX);
+      magnetTrail = SpawnManager.Instance.Spawn<ParticleSystem>(PlayerEffectType.MagnetTrailFX);
       magnetTrail.transform.SetParent(player.transform, false);
       magnetTrail.transform.position = player.Physics.CenterPosition;
     }
@@ -207,7 +207,7 @@ public class PlayerPowerups
     MagnetStrength = level;
     
     // Notify
-    SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.CoinMagnet, true);
+    WorldObject.Instance.NotifyPowerUp(PowerupType.CoinMagnet, true);
   }
   
   /// <summary>
@@ -221,7 +221,7 @@ public class PlayerPowerups
       magnetTrail.Stop();
       
       // Notify
-      SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.CoinMagnet, false);
+      WorldObject.Instance.NotifyPowerUp(PowerupType.CoinMagnet, false);
     }
   }
 
@@ -231,7 +231,7 @@ public class PlayerPowerups
   public void AddTripleJump()
   {
     allowedJumps = 3;
-    SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.TripleJump, true);
+    WorldObject.Instance.NotifyPowerUp(PowerupType.TripleJump, true);
   }
 
   /// <summary>
@@ -242,7 +242,7 @@ public class PlayerPowerups
     if(allowedJumps != 2)
     {
       allowedJumps = 2;
-      SingletonBehaviour<WorldObject>.Instance.NotifyPowerUp(PowerupType.TripleJump, false);
+      WorldObject.Instance.NotifyPowerUp(PowerupType.TripleJump, false);
     }
   }
 
