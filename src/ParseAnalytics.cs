@@ -84,7 +84,7 @@ public class ParseAnalytics : MonoBehaviour
 
 	private bool PushQuery(Query query)
 	{
-		if (Time.time - lastPush > 30f)
+		if (Time.time - lastPush > PUSH_RATE)
 		{
 			RunQuery(query);
 			return true;

@@ -56,7 +56,7 @@ public class PowerButton : GenericButton
         {
             if (!powerItem.canAfford)
             {
-                GameUI.GetScreen<PowerAdPopup>().Show(powerItem, ParseUtility.Instance.TryGetData("BOOST_AD", 100), OnVideoComplete);
+                GameUI.GetScreen<PowerAdPopup>().Show(powerItem, ParseUtility.Instance.TryGetData(ParseUtility.BOOST_AD, 100), OnVideoComplete);
             }
             else
             {
