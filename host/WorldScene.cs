@@ -16,7 +16,6 @@ using Malee.Pooling;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
-using K = RunMoRun.SceneKit;
 
 namespace RunMoRun
 {
@@ -29,12 +28,12 @@ namespace RunMoRun
 
         public static void Build(WorldDefinition definition)
         {
-            var game = K.Add<TorravioGame>("TorravioGame", null);
+            var game = SceneKit.Add<TorravioGame>("TorravioGame", null);
             game.playIntro = true;
 
             // the world and its course
-            var world = K.Add<WorldObject>("World", null);
-            K.Set(world, "definition", definition);
+            var world = SceneKit.Add<WorldObject>("World", null);
+            SceneKit.Set(world, "definition", definition);
             world.introStart = new Vector3(-4, 1, -10);
             Transform w = world.transform;
             Transform[] levels = { Level(w, 1, -10, 40, 36), Level(w, 2, 40, 90, 85), Level(w, 3, 90, 140, 130) };
@@ -53,70 +52,70 @@ namespace RunMoRun
             world.deathZone = Box(w, "DeathZone", -40, 180, -12, -9, Hazards, true);
 
             // the parallax backgrounds
-            var parallax = K.Object("Parallax", w, typeof(ParallaxGroup)).transform;
+            var parallax = SceneKit.Object("Parallax", w, typeof(ParallaxGroup)).transform;
             Background(parallax, "Sky", ParallaxType.Fixed, ParallaxType.Fixed, 1, false, new Vector3(0, 2, 20), new Vector3(40, 20, 1));
             Background(parallax, "Hills", ParallaxType.CameraMovement, ParallaxType.Origin, 0.5f, true, new Vector3(0, -1, 10), new Vector3(30, 4, 1));
 
             // the camera
-            var manager = K.Add<GameManager>("GameManager", null);
-            var camera = K.Add<Camera>("GameCamera", manager.transform);
+            var manager = SceneKit.Add<GameManager>("GameManager", null);
+            var camera = SceneKit.Add<Camera>("GameCamera", manager.transform);
             camera.tag = "MainCamera";
             camera.orthographicSize = 6;
             camera.gameObject.AddComponent<BlurOptimized>();
             manager.gameCamera = camera.gameObject.AddComponent<GameCamera>();
-            K.Set(manager.gameCamera, "introPathCurve", new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1)));
+            SceneKit.Set(manager.gameCamera, "introPathCurve", new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1)));
 
             // the runner
-            var player = K.Add<Player>("Player", null);
+            var player = SceneKit.Add<Player>("Player", null);
             player.gameObject.layer = 11;
             player.moveSpeed = 8;
             player.jumpSpeed = 18;
-            K.Set(player, "doubleJumpEffect", true);
-            K.Set(player, "hairColor", new Color(0.3f, 0.2f, 0.1f));
+            SceneKit.Set(player, "doubleJumpEffect", true);
+            SceneKit.Set(player, "hairColor", new Color(0.3f, 0.2f, 0.1f));
             player.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 1.6f);
             // the prefab animates the child that draws the runner: its root holds no Animator (RequireComponent adds one
             // only when the script is added to an object), so Complete()'s local jump moves the drawing, not the runner
             UnityEngine.Object.DestroyImmediate(player.GetComponent<Animator>());
-            K.Add<Animator>("Animator", player.transform);
-            K.Add<SpriteRenderer>("CharacterShadow", player.transform).sprite = K.Blank;
-            K.Add<SpriteRenderer>("Visibility", player.transform).gameObject.AddComponent<VisibilityCallback>();
-            K.Fill(player);
-            var accessory = (PlayerAccessory)K.Get(player, "accessory");
+            SceneKit.Add<Animator>("Animator", player.transform);
+            SceneKit.Add<SpriteRenderer>("CharacterShadow", player.transform).sprite = SceneKit.Blank;
+            SceneKit.Add<SpriteRenderer>("Visibility", player.transform).gameObject.AddComponent<VisibilityCallback>();
+            SceneKit.Fill(player);
+            var accessory = (PlayerAccessory)SceneKit.Get(player, "accessory");
             accessory.angle = new Stat { min = 60, max = 120 };
             accessory.force = new Stat { min = 6, max = 9 };
             accessory.torque = new Stat { min = -3, max = 3 };
             world.player = player;
 
             // the UI
-            var uiCamera = K.Add<Camera>("UICamera", null, new Vector3(640, 360, -10));
+            var uiCamera = SceneKit.Add<Camera>("UICamera", null, new Vector3(640, 360, -10));
             uiCamera.orthographicSize = 360;
-            RectTransform canvas = K.Rect("GameUI", null, 1280, 720, typeof(Canvas), typeof(GameUI));
+            RectTransform canvas = SceneKit.Rect("GameUI", null, 1280, 720, typeof(Canvas), typeof(GameUI));
             canvas.anchoredPosition = new Vector2(640, 360);
             var ui = canvas.GetComponent<GameUI>();
             ui.canvas = canvas.GetComponent<Canvas>();
             ui.uiCamera = uiCamera;
-            var screens = K.Rect("Screens", canvas, 1280, 720, typeof(ScreenCollection)).GetComponent<ScreenCollection>();
+            var screens = SceneKit.Rect("Screens", canvas, 1280, 720, typeof(ScreenCollection)).GetComponent<ScreenCollection>();
             ui.screens = screens;
-            ui.overlay = K.Rect("Overlay", canvas, 1280, 720, typeof(Image)).GetComponent<Image>();
+            ui.overlay = SceneKit.Rect("Overlay", canvas, 1280, 720, typeof(Image)).GetComponent<Image>();
             ui.overlay.color = Color.black;
 
             var gameScreen = Screen<GameScreen>(screens);
             Transform gs = gameScreen.transform;
-            gameScreen.pauseButton = K.Rect("pauseButton", gs, 80, 80, typeof(Image), typeof(Button)).GetComponent<Button>();
+            gameScreen.pauseButton = SceneKit.Rect("pauseButton", gs, 80, 80, typeof(Image), typeof(Button)).GetComponent<Button>();
             gameScreen.pauseButton.rectTransform().anchoredPosition = new Vector2(-580, 300);
-            gameScreen.progressBar = K.Rect("progressBar", gs, 600, 40, typeof(ProgressBar)).GetComponent<ProgressBar>();
+            gameScreen.progressBar = SceneKit.Rect("progressBar", gs, 600, 40, typeof(ProgressBar)).GetComponent<ProgressBar>();
             gameScreen.progressBar.rectTransform().anchoredPosition = new Vector2(0, -320);
-            gameScreen.progressBar.background = K.Rect("background", gameScreen.progressBar.transform, 600, 40, typeof(Image)).GetComponent<Image>();
-            gameScreen.progressBar.icons = Enum.GetNames(typeof(ProgressBar.IconType)).Select(n => Inactive(K.Rect(n, gameScreen.progressBar.transform, 40, 40, typeof(Image)).GetComponent<Image>())).ToArray();
-            K.Fill(gameScreen.progressBar);
+            gameScreen.progressBar.background = SceneKit.Rect("background", gameScreen.progressBar.transform, 600, 40, typeof(Image)).GetComponent<Image>();
+            gameScreen.progressBar.icons = Enum.GetNames(typeof(ProgressBar.IconType)).Select(n => Inactive(SceneKit.Rect(n, gameScreen.progressBar.transform, 40, 40, typeof(Image)).GetComponent<Image>())).ToArray();
+            SceneKit.Fill(gameScreen.progressBar);
             gameScreen.powerPanel = Top<PowerPanel>(gs, "powerPanel");
             string[] powers = { "shield", "coin_magnet", "triple_jump" };
             gameScreen.powerPanel.powerButtons = powers.Select((id, i) => PowerButton(gameScreen.powerPanel.transform, id, i)).ToArray();
-            K.Fill(gameScreen.powerPanel);
-            K.Add<Text>("help", gameScreen.powerPanel.messageGroup.transform).text = "Power up to get further!";
+            SceneKit.Fill(gameScreen.powerPanel);
+            SceneKit.Add<Text>("help", gameScreen.powerPanel.messageGroup.transform).text = "Power up to get further!";
             var active = Top<ActivePowerPanel>(gs, "activePowerPanel");
             gameScreen.activePowerPanel = active;
-            var icons = powers.Select((id, i) => K.Rect("icon_" + id, active.transform, 80, 80, typeof(Image), typeof(ActivePowerIcon)).GetComponent<ActivePowerIcon>()).ToArray();
+            var icons = powers.Select((id, i) => SceneKit.Rect("icon_" + id, active.transform, 80, 80, typeof(Image), typeof(ActivePowerIcon)).GetComponent<ActivePowerIcon>()).ToArray();
             for (int i = 0; i < 3; i++)
             {
                 icons[i].powerItem = Resources.Load<IAPPowerup>("Free Items/" + powers[i]);
@@ -125,43 +124,43 @@ namespace RunMoRun
             active.icon_shield = icons[0];
             active.icon_magnet = icons[1];
             active.icon_tripleJump = icons[2];
-            K.Fill(gameScreen);
-            K.Set(gameScreen.sessionMos, "format", ValuePanel.Format.Value);
+            SceneKit.Fill(gameScreen);
+            SceneKit.Set(gameScreen.sessionMos, "format", ValuePanel.Format.Value);
 
             var iap = Screen<IAPPopup>(screens);
-            iap.timerContainer = K.Rect("timerContainer", iap.transform, 200, 60).gameObject;
-            iap.timerText = K.Add<Text>("timerText", iap.timerContainer.transform);
-            iap.timerImage = K.Add<Image>("timerImage", iap.timerContainer.transform);
-            K.Set(iap, "adIAP", Resources.Load<IAPItem>("Free Items/checkpoint_ad"));
-            K.Set(iap, "noAdsIAP", Resources.Load<IAPItem>("IAP Items/remove_ads"));
+            iap.timerContainer = SceneKit.Rect("timerContainer", iap.transform, 200, 60).gameObject;
+            iap.timerText = SceneKit.Add<Text>("timerText", iap.timerContainer.transform);
+            iap.timerImage = SceneKit.Add<Image>("timerImage", iap.timerContainer.transform);
+            SceneKit.Set(iap, "adIAP", Resources.Load<IAPItem>("Free Items/checkpoint_ad"));
+            SceneKit.Set(iap, "noAdsIAP", Resources.Load<IAPItem>("IAP Items/remove_ads"));
             var complete = Screen<CompletePopup>(screens);
-            K.Add<Text>("title", complete.transform).text = "WORLD COMPLETE!";
-            K.Rect("shareButton", complete.transform, 100, 60, typeof(Image), typeof(ShareButton));
-            K.Set(K.Rect("shareNativeButton", complete.transform, 100, 60, typeof(Image), typeof(ShareButton)).GetComponent<ShareButton>(), "socialNetwork", SocialNetwork.Native);
+            SceneKit.Add<Text>("title", complete.transform).text = "WORLD COMPLETE!";
+            SceneKit.Rect("shareButton", complete.transform, 100, 60, typeof(Image), typeof(ShareButton));
+            SceneKit.Set(SceneKit.Rect("shareNativeButton", complete.transform, 100, 60, typeof(Image), typeof(ShareButton)).GetComponent<ShareButton>(), "socialNetwork", SocialNetwork.Native);
             var all = new UIScreen[] { gameScreen, Screen<StartPopup>(screens), Screen<ProgressScreen>(screens), Screen<MessageCallout>(screens), iap, Screen<VideoPopup>(screens), Screen<PowerAdPopup>(screens), Screen<AlertPopup>(screens), complete };
-            K.Set(screens, "screens", all);
+            SceneKit.Set(screens, "screens", all);
             screens.defaultScreen = gameScreen;
-            foreach (UIScreen screen in all.Skip(1)) { K.Fill(screen); }
+            foreach (UIScreen screen in all.Skip(1)) { SceneKit.Fill(screen); }
 
             // the pools
-            var spawn = K.Add<SpawnManager>("SpawnManager", null);
+            var spawn = SceneKit.Add<SpawnManager>("SpawnManager", null);
             var prefabs = new List<Pooling<SpawnManager>.Prefab>();
             GameObject Prefab(Enum key, Transform made)
             {
                 made.gameObject.SetActive(false);
                 prefabs.Add(new Pooling<SpawnManager>.Prefab { name = key.ToString(), prefab = made.gameObject });
                 var particles = made.GetComponent<ParticleSystem>();
-                if (particles) { K.Set(particles, "length", 0.5f); particles.startLifetime = 0.5f; particles.loop = key.Equals(PlayerEffectType.MagnetTrailFX); }
+                if (particles) { SceneKit.Set(particles, "length", 0.5f); particles.startLifetime = 0.5f; particles.loop = key.Equals(PlayerEffectType.MagnetTrailFX); }
                 return made.gameObject;
             }
             foreach (Enum key in new Enum[] { EffectType.LandFX, EffectType.JumpFX, EffectType.CoinFX, EffectType.DeathFX, EffectType.HairBurst, EffectType.ShieldPickupFX, EffectType.ShieldPopFX, EffectType.CoinMagnetPickupFX, EffectType.TripleJumpPickupFX, PlayerEffectType.MagnetTrailFX, PlayerEffectType.TripleJumpExplodeFX })
             {
-                Prefab(key, K.Add<ParticleSystem>(key.ToString(), spawn.transform).transform);
+                Prefab(key, SceneKit.Add<ParticleSystem>(key.ToString(), spawn.transform).transform);
             }
-            Prefab(EffectType.CoinFountain, K.Add<CoinFountain>("CoinFountain", spawn.transform).transform);
-            Prefab(EffectType.CoinPopup, K.Add<CoinPopup>("CoinPopup", spawn.transform).transform);
-            K.Fill(Prefab(PlayerEffectType.Shield, K.Add<Shield>("Shield", spawn.transform).transform).GetComponent<Shield>());
-            K.Fill(Prefab(UIType.MessagePopup, K.Rect("MessagePopup", spawn.transform, 200, 60, typeof(MessagePopup))).GetComponent<MessagePopup>());
+            Prefab(EffectType.CoinFountain, SceneKit.Add<CoinFountain>("CoinFountain", spawn.transform).transform);
+            Prefab(EffectType.CoinPopup, SceneKit.Add<CoinPopup>("CoinPopup", spawn.transform).transform);
+            SceneKit.Fill(Prefab(PlayerEffectType.Shield, SceneKit.Add<Shield>("Shield", spawn.transform).transform).GetComponent<Shield>());
+            SceneKit.Fill(Prefab(UIType.MessagePopup, SceneKit.Rect("MessagePopup", spawn.transform, 200, 60, typeof(MessagePopup))).GetComponent<MessagePopup>());
             spawn.prefabs = prefabs.ToArray();
 
             game.gameManager = manager;
@@ -173,11 +172,11 @@ namespace RunMoRun
         /// </summary>
         static Transform Level(Transform world, int number, float min, float max, float checkpointX)
         {
-            var level = K.Add<LevelObject>("Level " + number, world);
-            K.Set(level, "levelBounds", new Bounds(new Vector3((min + max) / 2, 3), new Vector3(max - min, 14)));
+            var level = SceneKit.Add<LevelObject>("Level " + number, world);
+            SceneKit.Set(level, "levelBounds", new Bounds(new Vector3((min + max) / 2, 3), new Vector3(max - min, 14)));
             var checkpoint = Box(level.transform, "CheckPoint " + number, checkpointX - 0.5f, checkpointX + 0.5f, 0, 10, Zone, true, typeof(CheckPoint)).GetComponent<CheckPoint>();
-            K.Fill(checkpoint);
-            K.Set(level, "checkpoint", checkpoint);
+            SceneKit.Fill(checkpoint);
+            SceneKit.Set(level, "checkpoint", checkpoint);
             return level.transform;
         }
 
@@ -186,7 +185,7 @@ namespace RunMoRun
         /// </summary>
         static BoxCollider2D Box(Transform parent, string name, float x0, float x1, float y0, float y1, int layer, bool trigger, params Type[] types)
         {
-            GameObject go = K.Object(name, parent);
+            GameObject go = SceneKit.Object(name, parent);
             go.layer = layer;
             go.transform.position = new Vector3((x0 + x1) / 2, y0);
             var box = go.AddComponent<BoxCollider2D>();
@@ -199,7 +198,7 @@ namespace RunMoRun
 
         static T Item<T>(Transform parent, string name, float x, float y) where T : Collectable
         {
-            GameObject go = K.Object(name, parent);
+            GameObject go = SceneKit.Object(name, parent);
             go.layer = Pickups;
             go.transform.position = new Vector3(x, y);
             var circle = go.AddComponent<CircleCollider2D>();
@@ -210,19 +209,19 @@ namespace RunMoRun
 
         static void Background(Transform group, string name, ParallaxType x, ParallaxType y, float ratio, bool repeat, Vector3 position, Vector3 size)
         {
-            var background = K.Add<ParallaxBackground>(name, group, position);
+            var background = SceneKit.Add<ParallaxBackground>(name, group, position);
             background.xType = x;
             background.yType = y;
             background.ratio = ratio;
-            K.Set(background, "repeat", repeat);
-            var sprite = K.Add<SpriteRenderer>("sprite", background.transform);
-            sprite.sprite = K.Blank;
+            SceneKit.Set(background, "repeat", repeat);
+            var sprite = SceneKit.Add<SpriteRenderer>("sprite", background.transform);
+            sprite.sprite = SceneKit.Blank;
             sprite.transform.localScale = size / 0.64f;
         }
 
         static T Screen<T>(ScreenCollection screens) where T : UIScreen
         {
-            return K.Rect(typeof(T).Name, screens.transform, 1280, 720, typeof(T)).GetComponent<T>();
+            return SceneKit.Rect(typeof(T).Name, screens.transform, 1280, 720, typeof(T)).GetComponent<T>();
         }
 
         /// <summary>
@@ -230,19 +229,19 @@ namespace RunMoRun
         /// </summary>
         static T Top<T>(Transform parent, string name) where T : Component
         {
-            RectTransform rect = K.Rect(name, parent, 400, 120, typeof(T));
+            RectTransform rect = SceneKit.Rect(name, parent, 400, 120, typeof(T));
             rect.anchorMin = rect.anchorMax = rect.pivot = new Vector2(0.5f, 1);
             return rect.GetComponent<T>();
         }
 
         static PowerButton PowerButton(Transform panel, string id, int index)
         {
-            RectTransform rect = K.Rect(id, panel, 100, 100, typeof(Image), typeof(PowerButton));
+            RectTransform rect = SceneKit.Rect(id, panel, 100, 100, typeof(Image), typeof(PowerButton));
             rect.anchoredPosition = new Vector2(-120 + 120 * index, -60);
             var button = rect.GetComponent<PowerButton>();
             button.powerItem = Resources.Load<IAPPowerup>("Free Items/" + id);
-            button.value = K.Rect("value", K.Rect("cost", rect, 100, 30), 100, 30, typeof(Text)).GetComponent<Text>();
-            K.Fill(button);
+            button.value = SceneKit.Rect("value", SceneKit.Rect("cost", rect, 100, 30), 100, 30, typeof(Text)).GetComponent<Text>();
+            SceneKit.Fill(button);
             return button;
         }
 
