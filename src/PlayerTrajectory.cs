@@ -352,9 +352,8 @@ public class PlayerTrajectory
       _hit = hit;
 
       // adjust the time by the fraction of the step covered up to the contact point
-      float stepLength = length;
       float hitLength = (hit.point - oldPosition).magnitude;
-      float scale = hitLength / stepLength;
+      float scale = hitLength / length;
       
       time -= dt - (dt * scale);
       this.newPosition = hit.point;
